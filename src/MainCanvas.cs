@@ -1,0 +1,3613 @@
+using CoreJava;
+
+internal partial class MainCanvas : Canvas
+{
+	/// <summary>
+	/// Stores the IME text and sets m_b2IME to 3; paint draws nothing while m_b2IME is non-zero.
+	/// </summary>
+	public override unsafe void processIMEEvent(sbyte* s)
+	{
+		m_sIME.op_Assign(s);
+		m_b2IME = 3;
+	}
+
+	public void initKey()
+	{
+		// Bit masks tested against getKeypadState() in m_scanKey. Slot i of m_sbaKey follows mask
+		// i, so slots 0-3 are the four cursor directions and 4/5 are confirm/cancel. Keep both
+		// arrays at 19 entries.
+		m_iaKA[0] = 131072;
+		m_iaKA[1] = 524288;
+		m_iaKA[2] = 65536;
+		m_iaKA[3] = 262144;
+		m_iaKA[4] = 1048576;
+		m_iaKA[5] = 2097153;
+		m_iaKA[6] = 1024;
+		m_iaKA[7] = 2097152;
+		m_iaKA[8] = 4194304;
+		m_iaKA[9] = 1;
+		m_iaKA[10] = 2;
+		m_iaKA[11] = 4;
+		m_iaKA[12] = 8;
+		m_iaKA[13] = 16;
+		m_iaKA[14] = 32;
+		m_iaKA[15] = 64;
+		m_iaKA[16] = 128;
+		m_iaKA[17] = 256;
+		m_iaKA[18] = 512;
+	}
+
+	public void initFont()
+	{
+		var num = (getHeight() < getWidth()) ? getHeight() : getWidth();
+		if (DJFont.m_iScr != num)
+		{
+			DJFont.m_iScr = num;
+			m_fontM = DJFont.getFont(3);
+			m_fontS = DJFont.getFont(2);
+			m_fontT = DJFont.getFont(1);
+		}
+	}
+
+	/// <summary>
+	/// Per-key hold counters. A held key counts up 1, 2, 3 ... and stops at 127. A released key
+	/// counts down 0, -1, -2 ... and stops at -128. A value of exactly 1 means the key was pressed
+	/// on this frame. Values above 10 mean a long hold, and callers repeat on odd counts.
+	/// </summary>
+	public void m_scanKey()
+	{
+		var keypadState = getKeypadState();
+		for (int i = 0; i < 19; i++)
+		{
+			if ((keypadState & m_iaKA[i]) == 0)
+			{
+				if (m_sbaKey[i] != -128)
+				{
+					m_sbaKey[i] -= 1;
+				}
+				// A key just released jumps from any positive count straight to 0, so its release
+				// count always starts fresh.
+				if (m_sbaKey[i] > 0)
+				{
+					m_sbaKey[i] = 0;
+				}
+			}
+			else
+			{
+				if (m_sbaKey[i] != 127)
+				{
+					m_sbaKey[i] += 1;
+				}
+				// A key just pressed jumps from any negative count to 1, so "== 1" fires exactly
+				// once per press.
+				if (m_sbaKey[i] < 1)
+				{
+					m_sbaKey[i] = 1;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Length of a NUL-terminated byte string. If no 0 byte is found, the whole array length is
+	/// returned.
+	/// </summary>
+	public int m_strlen(sbyte[] a)
+	{
+		int i = 0;
+		while (i < a.Length)
+		{
+			if (a[i] == 0)
+			{
+				return i;
+			}
+			i++;
+		}
+		return i;
+	}
+
+	/// <summary>
+	/// Deterministic pseudo-random value in 0..n-1. The same RND_type/RND_count state always gives
+	/// the same map. RND_count runs 1..2047; on wrap it resets to 1 and RND_type advances, and
+	/// RND_type wraps back to 1 after 1048575. n must be positive.
+	/// </summary>
+	public int RND_get(int n)
+	{
+		if (RND_count < 1 || RND_count > 2047)
+		{
+			RND_count = 1;
+			RND_type++;
+		}
+		if (RND_type < 1 || RND_type > 1048575)
+		{
+			RND_type = 1;
+		}
+		// Example: RND_type 1 and RND_count 1 give 1561650089 % n; the next call divides by 2.
+		var result = (1561650090 - RND_type) / RND_count++ % n;
+		return result;
+	}
+
+	public int abs(int n)
+	{
+		var result = (n > 0) ? n : (-n);
+		return result;
+	}
+
+	/// <summary>
+	/// Number of decimal digits in |n|, capped at 12. Zero counts as one digit.
+	/// </summary>
+	public int getKeta(long n)
+	{
+		if (n < 0L)
+		{
+			n = -n;
+		}
+		int result;
+		if (n < 10L)
+		{
+			result = 1;
+		}
+		else if (n < 100L)
+		{
+			result = 2;
+		}
+		else if (n < 1000L)
+		{
+			result = 3;
+		}
+		else if (n < 10000L)
+		{
+			result = 4;
+		}
+		else if (n < 100000L)
+		{
+			result = 5;
+		}
+		else if (n < 1000000L)
+		{
+			result = 6;
+		}
+		else if (n < 10000000L)
+		{
+			result = 7;
+		}
+		else if (n < 100000000L)
+		{
+			result = 8;
+		}
+		else if (n < 1000000000L)
+		{
+			result = 9;
+		}
+		else if (n < 10000000000L)
+		{
+			result = 10;
+		}
+		else if (n < 100000000000L)
+		{
+			result = 11;
+		}
+		else
+		{
+			result = 12;
+		}
+		return result;
+	}
+
+	public int getKeta(int n)
+	{
+		var keta = getKeta((long)n);
+		return keta;
+	}
+
+	public int getSign(int n)
+	{
+		var result = (n <= 0) ? ((n < 0) ? (-1) : 0) : 1;
+		return result;
+	}
+
+	/// <summary>
+	/// Counts the set bits in the low 8 bits only; higher bits are ignored.
+	/// </summary>
+	public int countBitByte(int a)
+	{
+		var num = 0;
+		if ((a & 1) == 1)
+		{
+			num++;
+		}
+		if ((a & 2) == 2)
+		{
+			num++;
+		}
+		if ((a & 4) == 4)
+		{
+			num++;
+		}
+		if ((a & 8) == 8)
+		{
+			num++;
+		}
+		if ((a & 16) == 16)
+		{
+			num++;
+		}
+		if ((a & 32) == 32)
+		{
+			num++;
+		}
+		if ((a & 64) == 64)
+		{
+			num++;
+		}
+		if ((a & 128) == 128)
+		{
+			num++;
+		}
+		var result = num;
+		return result;
+	}
+
+	/// <summary>
+	/// Number of hex digits in |n|, capped at 8.
+	/// </summary>
+	public int getKetaHex(long n)
+	{
+		if (n < 0L)
+		{
+			n = -n;
+		}
+		int result;
+		if (n < 16L)
+		{
+			result = 1;
+		}
+		else if (n < 256L)
+		{
+			result = 2;
+		}
+		else if (n < 4096L)
+		{
+			result = 3;
+		}
+		else if (n < 65536L)
+		{
+			result = 4;
+		}
+		else if (n < 1048576L)
+		{
+			result = 5;
+		}
+		else if (n < 16777216L)
+		{
+			result = 6;
+		}
+		else if (n < 268435456L)
+		{
+			result = 7;
+		}
+		else
+		{
+			result = 8;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// 2^n by repeated doubling. Any n &lt;= 0 gives 1.
+	/// </summary>
+	public int pow_2(int n)
+	{
+		var num = 1;
+		while (true)
+		{
+			n--;
+			if (n < 0)
+			{
+				break;
+			}
+			num *= 2;
+		}
+		var result = num;
+		return result;
+	}
+
+	/// <summary>
+	/// Fixed-point 2^(n/8) scaled by 256, with each eighth-step factor approximated by a ratio.
+	/// Example: n=8 gives 512; n=4 gives 256*239/169 = 362, about 256*sqrt(2). Large n overflows
+	/// int.
+	/// </summary>
+	public int pow_2_8(int n)
+	{
+		var num = pow_2(n / 8) * 256;
+		int result;
+		switch (n % 8)
+		{
+			case 1:
+				result = num * 253 / 232;
+				break;
+			case 2:
+				result = num * 44 / 37;
+				break;
+			case 3:
+				result = num * 83 / 64;
+				break;
+			case 4:
+				result = num * 239 / 169;
+				break;
+			case 5:
+				result = num * 128 / 83;
+				break;
+			case 6:
+				result = num * 37 / 22;
+				break;
+			case 7:
+				result = num * 255 / 139;
+				break;
+			default:
+				result = num;
+				break;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Sets bit ib of a packed bit array to d. d must be 0 or 1: the bit is cleared first, then
+	/// num2*d is ORed in.
+	/// </summary>
+	public void setABit(sbyte[] asb, int ib, int d)
+	{
+		var num = ib / 8;
+		var num2 = 1 << ib % 8;
+		asb[num] = (sbyte)((int)asb[num] & 255 - num2);
+		asb[num] = (sbyte)((int)asb[num] | num2 * d);
+	}
+
+	public void setSByteA(sbyte[] a, J_String s)
+	{
+		sbyte[] bytes = null;
+		bytes = s.getBytes();
+		for (int i = 0; i < a.Length; i++)
+		{
+			if (i < bytes.Length)
+			{
+				a[i] = bytes[i];
+			}
+			else
+			{
+				a[i] = 0;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Unpacks n bytes starting at asb[i] into n*8 entries of 0/1, with the low bit first.
+	/// </summary>
+	public sbyte[] toASBFromABit(sbyte[] asb, int i, int n)
+	{
+		sbyte[] array = null;
+		array = new sbyte[n * 8];
+		for (int j = 0; j < n; j++)
+		{
+			toASBFromBit(array, j * 8, asb[j + i]);
+		}
+		sbyte[] result = array;
+		return result;
+	}
+
+	public void toASBFromBit(sbyte[] asb, int i, int bt)
+	{
+		for (int j = 0; j < 8; j++)
+		{
+			asb[i + j] = (sbyte)toBitFromByte(bt, j);
+		}
+	}
+
+	public int toBitFromByte(int bt, int i)
+	{
+		var num = 1 << i;
+		var result = (bt & num) / num;
+		return result;
+	}
+
+	public int toBitFromASB(sbyte[] asb, int n)
+	{
+		var result = toBitFromSBYTE(asb[n / 8], n % 8);
+		return result;
+	}
+
+	/// <summary>
+	/// toUnsigned keeps the sign bit from bleeding into the mask test when bit 7 is read.
+	/// </summary>
+	public int toBitFromSBYTE(sbyte sb, int n)
+	{
+		n = 1 << n;
+		var result = (toUnsigned(sb) & n) / n;
+		return result;
+	}
+
+	/// <summary>
+	/// The cast back to sbyte undoes the +256, so negative bytes come back negative. The mask in
+	/// toBitFromSBYTE still works, because &amp; with a bit below 256 ignores the sign extension.
+	/// </summary>
+	public int toUnsigned(sbyte sb)
+	{
+		if (sb < 0)
+		{
+			sb = (sbyte)(sb + 256);
+		}
+		var result = (int)sb;
+		return result;
+	}
+
+	public J_String toString(sbyte[] a)
+	{
+		var result = new J_String(a, 0, m_strlen(a));
+		return result;
+	}
+
+	/// <summary>
+	/// Table sizes fix the game limits: a 64x64 map (4096 cells), 64 junction points with 6 bytes
+	/// each, 80 stations with 48 timetable slots each, and 40 trains with 16 passenger groups each
+	/// (640). TrainaSS holds 1280 bytes, but only the first 640 are indexed by n*16+i.
+	/// </summary>
+	public MainCanvas()
+	{
+		m_sba = new sbyte[7];
+		m_swa = new short[10];
+		m_la = new long[8];
+		m_sbaMapTyp = new sbyte[4096];
+		m_sbaMapPrm = new sbyte[4096];
+		m_sbaMapPr2 = new sbyte[4096];
+		m_sbaMapVal = new sbyte[4096];
+		PointDD = new sbyte[384];
+		PointY = new sbyte[64];
+		PointX = new sbyte[64];
+		RndMap = new short[4096];
+		StationDD = new sbyte[3840];
+		StationY = new sbyte[80];
+		StationX = new sbyte[80];
+		StationPDH = new int[80];
+		StationPDO = new int[80];
+		StationPLM = new int[80];
+		StationPTM = new int[80];
+		TrainY = new sbyte[40];
+		TrainX = new sbyte[40];
+		TrainV = new sbyte[40];
+		TrainC = new int[40];
+		TrainaSS = new sbyte[1280];
+		TrainaPaH = new short[640];
+		TrainaPaO = new short[640];
+		TrainSP = new int[40];
+		TrainTyp = new sbyte[40];
+		TrainClr = new int[40];
+		BuyTrainClr = new int[28];
+		LoginID = new sbyte[15];
+		LoginPass = new sbyte[15];
+	}
+
+	/// <summary>
+	/// Finds the first free junction slot, where PointY == -1. With s == 0 it only reports that
+	/// slot; otherwise it claims the slot and clears its 6 timetable bytes. Returns -1 when all 64
+	/// slots are used.
+	/// </summary>
+	public int addPoint(int y, int x, int s)
+	{
+		var i = 0;
+		while (i < 64)
+		{
+			if (PointY[i] == -1)
+			{
+				break;
+			}
+			i++;
+		}
+		int result;
+		if (i == 64)
+		{
+			result = -1;
+		}
+		else if (s == 0)
+		{
+			result = i;
+		}
+		else
+		{
+			PointY[i] = (sbyte)y;
+			PointX[i] = (sbyte)x;
+			for (int j = 0; j < 6; j++)
+			{
+				PointDD[i * 6 + j] = 0;
+			}
+			result = i;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Unloads train n at station st. The 16 groups are packed at the front, and the first group
+	/// with zero passengers ends the list. Removing a group shifts the later groups down and
+	/// repeats the same index through i--.
+	/// </summary>
+	public void trainGetOff(int n, int st)
+	{
+		for (var i = 0; i < 16; i++)
+		{
+			var num2 = n * 16 + i;
+			var num3 = TrainaPaH[num2];
+			var num = TrainaPaO[num2];
+			if (num3 + num == 0)
+			{
+				break;
+			}
+			var a = TrainaSS[num2];
+			var num4 = distance(a, st);
+			// Passengers who boarded at this same station go back into the station's waiting
+			// counts, clamped at 0, and pay no fare.
+			if (st == a)
+			{
+				StationPDH[a] -= num3;
+				int num6;
+				if (0 > StationPDH[a])
+				{
+					num6 = 0;
+				}
+				else
+				{
+					num6 = StationPDH[a];
+				}
+				StationPDH[a] = num6;
+				StationPDO[a] -= num;
+				int num9;
+				if (0 > StationPDO[a])
+				{
+					num9 = 0;
+				}
+				else
+				{
+					num9 = StationPDO[a];
+				}
+				StationPDO[a] = num9;
+			}
+			else
+			{
+				// Trips shorter than 6 tiles keep their passengers on board.
+				if (num4 < 6)
+				{
+					continue;
+				}
+				var num10 = trainGetOff_main(st, 0, num3);
+				var num11 = trainGetOff_main(st, 1, num);
+				TrainaPaH[num2] = (short)(TrainaPaH[num2] - num10);
+				TrainaPaO[num2] = (short)(TrainaPaO[num2] - num11);
+				StationPTM[a] += num10 + num11;
+				StationPTM[st] += num10 + num11;
+				StationPDH[a] += num10;
+				StationPDH[st] += num11;
+				StationPDO[a] += num11;
+				StationPDO[st] += num10;
+				// Fare is distance times passengers divided by 5. Example: 10 tiles with 15
+				// passengers earns 30.
+				addFund(num4 * (num10 + num11) / 5);
+				if (TrainaPaH[num2] + TrainaPaO[num2] > 0)
+				{
+					continue;
+				}
+			}
+			for (var j = i; j < 15; j++)
+			{
+				var num12 = n * 16 + j;
+				TrainaSS[num12] = TrainaSS[num12 + 1];
+				TrainaPaO[num12] = TrainaPaO[num12 + 1];
+				TrainaPaH[num12] = TrainaPaH[num12 + 1];
+			}
+			TrainaPaO[n * 16 + 15] = 0;
+			TrainaPaH[n * 16 + 15] = 0;
+			i--;
+		}
+	}
+
+	/// <summary>
+	/// Hands up to p passengers to building tiles in diamond rings of radius 1..15 around the
+	/// station, nearest ring first. Returns how many were placed.
+	/// </summary>
+	public int trainGetOff_main(int s, int t, int p)
+	{
+		var num = p;
+		var num4 = StationY[s];
+		var num5 = StationX[s];
+		for (var i = 1; i < 16; i++)
+		{
+			for (var j = -i; j <= i; j++)
+			{
+				// num6 is the x offset that puts (j, num6) on the ring |dy|+|dx| = i. The mirrored
+				// tile is skipped when num6 is 0, so no tile is counted twice.
+				var num6 = abs(j) - i;
+				num -= trainGetOff_main_main(num4 + j, num5 + num6, i, t, num);
+				if (num6 != 0)
+				{
+					num -= trainGetOff_main_main(num4 + j, num5 - num6, i, t, num);
+				}
+				if (num == 0)
+				{
+					var result = p - num;
+					return result;
+				}
+			}
+		}
+		var result2 = p - num;
+		return result2;
+	}
+
+	/// <summary>
+	/// Map types 6..12 and 13..19 are two building families. t/pt picks which family gets the lower
+	/// share. Capacity grows as 2^level and falls by distance. Example: pr2 = 20, level 2, ring 4:
+	/// (80*4)*12/16 = 240, then capped at pe.
+	/// </summary>
+	public int trainGetOff_main_main(int y, int x, int l, int pt, int pe)
+	{
+		int result;
+		var b = getMapTyp(y, x);
+		var result2 = 0;
+		var num = -1;
+		if (b >= 6 && b <= 12)
+		{
+			num = 0;
+			result2 = b - 6;
+		}
+		if (b >= 13 && b <= 19)
+		{
+			num = 1;
+			result2 = b - 13;
+		}
+		if (num == -1)
+		{
+			result = 0;
+			return result;
+		}
+		var num2 = (100 - getMapPr2(y, x)) * pow_2(result2);
+		num2 = num2 * (16 - l) / 16;
+		if (num2 > pe)
+		{
+			num2 = pe;
+		}
+		if (num == pt)
+		{
+			// The matching family accepts only 1/16 of the share.
+			num2 /= 16;
+		}
+		// Stored as a per-level amount, so later capacity counts 2^level times less per unit
+		// added.
+		addMapPr2(y, x, num2 / pow_2(result2));
+		result = num2;
+		return result;
+	}
+
+	/// <summary>
+	/// Smallest time until any active train needs an update. Negative TrainSP is a stop countdown
+	/// and counts as its absolute value. Trains with TrainY &lt; 0 are inactive and skipped.
+	/// </summary>
+	public int advanceTrain_nextCount()
+	{
+		var num = 2147483647;
+		for (var i = 0; i < 40; i++)
+		{
+			if (TrainY[i] < 0)
+			{
+				continue;
+			}
+			if (TrainSP[i] < 0)
+			{
+				if (num > -TrainSP[i])
+				{
+					num = -TrainSP[i];
+				}
+				continue;
+			}
+			var num2 = advanceTrain_timeRequired(TrainV[i], TrainTyp[i] + 3) - TrainC[i];
+			if (num > num2)
+			{
+				num = num2;
+			}
+		}
+		var result = num;
+		return result;
+	}
+
+	/// <summary>
+	/// Odd directions are diagonals and take about sqrt(2) longer (814587 ≈ 576000*1.414). s is the
+	/// train type plus 3.
+	/// </summary>
+	public int advanceTrain_timeRequired(int v, int s)
+	{
+		int result;
+		if ((v & 1) == 1)
+		{
+			result = 814587 / s;
+		}
+		else
+		{
+			result = 576000 / s;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Buying adds the cost to m_la[3], the asset total, and removes the same amount from m_la[1],
+	/// the fund.
+	/// </summary>
+	public void buyTochi()
+	{
+		selectRegion(m_iFY - m_swa[8], m_iFX - m_swa[9], m_swa[4], m_swa[5], 0);
+		addFund(-m_sqwCost);
+		m_la[3] += m_sqwCost;
+	}
+
+	public void sellTochi()
+	{
+		selectRegion(m_iFY - m_swa[8], m_iFX - m_swa[9], m_swa[4], m_swa[5], -3);
+		m_la[3] -= m_sqwCost;
+		// Sale returns 95% of the value in cash, while the full value leaves assets.
+		addFund(m_sqwCost * 95L / 100L);
+	}
+
+	/// <summary>
+	/// Price is (type+2)*10000. Assets may be counted toward the price, so the fund can go
+	/// negative. 80% of the price is booked as asset value. The new slot is marked with TrainY =
+	/// -1, unlike a free slot, which is -2.
+	/// </summary>
+	public byte buyTrain()
+	{
+		var num = (m_iBuyTrain + 2) * 10000;
+		if (m_la[1] + m_la[3] < num)
+		{
+			return 0;
+		}
+		m_la[3] += num * 8 / 10;
+		addFund(-num);
+		var num2 = m_iTrainC + m_iTrainS;
+		TrainY[num2] = -1;
+		TrainTyp[num2] = (sbyte)m_iBuyTrain;
+		TrainClr[num2] = BuyTrainClr[m_iBuyTrain];
+		return 1;
+	}
+
+	/// <summary>
+	/// Selling books 70% back as cash against 80% off assets, and frees the slot with -2.
+	/// </summary>
+	public void sellTrain(int n)
+	{
+		var num = (TrainTyp[n] + 2) * 10000;
+		m_la[3] -= num * 8 / 10;
+		addFund(num * 7 / 10);
+		TrainY[n] = -2;
+	}
+
+	/// <summary>
+	/// Checks whether two rail direction masks can form a junction. They must not overlap. Together
+	/// they must contain a straight pair (bits i and i+4: 17, 34, 68, 136) plus one extra branch
+	/// within one step of that straight line. Returns the combined mask, or -1.
+	/// </summary>
+	public int checkAddPoint(int a, int b)
+	{
+		var num = a | b;
+		int result;
+		if (num != a + b)
+		{
+			result = -1;
+		}
+		else
+		{
+			var num2 = 0;
+			if ((num & 17) == 17)
+			{
+				num2 = 17;
+			}
+			if ((num & 34) == 34)
+			{
+				num2 = 34;
+			}
+			if ((num & 68) == 68)
+			{
+				num2 = 68;
+			}
+			if ((num & 136) == 136)
+			{
+				num2 = 136;
+			}
+			if (num2 == 0)
+			{
+				result = -1;
+			}
+			else
+			{
+				var num3 = num - num2;
+				if (countBitByte(num3) != 1)
+				{
+					result = -1;
+				}
+				else if (getAngle(num2, num3) > 1)
+				{
+					result = -1;
+				}
+				else
+				{
+					result = num;
+				}
+			}
+		}
+		return result;
+	}
+
+	public int checkArrowKey()
+	{
+		if (m_sbaKey[0] == 1 || m_sbaKey[1] == 1 || m_sbaKey[2] == 1 || m_sbaKey[3] == 1)
+		{
+			m_iArrow = nextVector(getMapPrm(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]), m_iArrow);
+			m_bRepaint = 1;
+		}
+		int result;
+		if (m_sbaKey[4] == 1)
+		{
+			result = 1;
+		}
+		else if (m_sbaKey[5] == 1)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// m_sba[6] == 0 is the 2D view, where keys move the on-screen cursor (m_swa[4]/[5]) and scroll
+	/// the view (m_swa[8]/[9]) near the edges. m_swa[6]/[7] are always rebuilt as the map cell
+	/// under the cursor.
+	/// </summary>
+	public int checkCursorKey()
+	{
+		if (m_sba[6] == 0)
+		{
+			if (m_sbaKey[0] == 1 || (m_sbaKey[0] > 10 && (m_sbaKey[0] & 1) == 1))
+			{
+				if (m_swa[8] + m_swa[4] + 1 < 64)
+				{
+					if ((m_swa[4] + 2) * m_iBlockSize >= getHeight() - m_fontM.getHeight())
+					{
+						m_swa[8] = (short)(m_swa[8] + 1);
+					}
+					else
+					{
+						m_swa[4] = (short)(m_swa[4] + 1);
+					}
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[1] == 1 || (m_sbaKey[1] > 10 && (m_sbaKey[1] & 1) == 1))
+			{
+				if (m_swa[8] + m_swa[4] > 0)
+				{
+					// When the fund window is shown (bit 0 of m_sba[5]), the cursor keeps a margin
+					// of rows under it so it never sits behind the window.
+					var num = m_sba[5] & 1;
+					num *= m_fontM.getHeight() * 2 / m_iBlockSize;
+					if (m_swa[4] < num + 3)
+					{
+						if (m_swa[8] >= -num - 1)
+						{
+							m_swa[8] = (short)(m_swa[8] - 1);
+						}
+					}
+					else
+					{
+						m_swa[4] = (short)(m_swa[4] - 1);
+					}
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[2] == 1 || (m_sbaKey[2] > 10 && (m_sbaKey[2] & 1) == 1))
+			{
+				if (m_swa[5] < 2)
+				{
+					if (m_swa[9] >= 0)
+					{
+						m_swa[9] = (short)(m_swa[9] - 1);
+					}
+				}
+				else
+				{
+					m_swa[5] = (short)(m_swa[5] - 1);
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[3] == 1 || (m_sbaKey[3] > 10 && (m_sbaKey[3] & 1) == 1))
+			{
+				if (m_swa[9] + m_swa[5] + 1 < 64)
+				{
+					if ((m_swa[5] + 2) * m_iBlockSize >= getHeight())
+					{
+						m_swa[9] = (short)(m_swa[9] + 1);
+					}
+					else
+					{
+						m_swa[5] = (short)(m_swa[5] + 1);
+					}
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			m_swa[6] = (short)(m_swa[4] + m_swa[8]);
+			m_swa[7] = (short)(m_swa[5] + m_swa[9]);
+		}
+		else
+		{
+			if (m_sbaKey[0] > 0)
+			{
+				if (m_sbaKey[0] > 10)
+				{
+					m_swa[2] = (short)(m_swa[2] + m_swa[1]);
+					m_swa[3] = (short)(m_swa[3] + m_swa[1]);
+				}
+				else
+				{
+					m_swa[2] = (short)(m_swa[2] + m_swa[1] / 2);
+					m_swa[3] = (short)(m_swa[3] + m_swa[1] / 2);
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[1] > 0)
+			{
+				if (m_sbaKey[1] > 10)
+				{
+					m_swa[2] = (short)(m_swa[2] - m_swa[1]);
+					m_swa[3] = (short)(m_swa[3] - m_swa[1]);
+				}
+				else
+				{
+					m_swa[2] = (short)(m_swa[2] - m_swa[1] / 2);
+					m_swa[3] = (short)(m_swa[3] - m_swa[1] / 2);
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[2] > 0)
+			{
+				if (m_sbaKey[2] > 10)
+				{
+					m_swa[2] = (short)(m_swa[2] + m_swa[1]);
+					m_swa[3] = (short)(m_swa[3] - m_swa[1]);
+				}
+				else
+				{
+					m_swa[2] = (short)(m_swa[2] + m_swa[1] / 2);
+					m_swa[3] = (short)(m_swa[3] - m_swa[1] / 2);
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			if (m_sbaKey[3] > 0)
+			{
+				if (m_sbaKey[3] > 10)
+				{
+					m_swa[2] = (short)(m_swa[2] - m_swa[1]);
+					m_swa[3] = (short)(m_swa[3] + m_swa[1]);
+				}
+				else
+				{
+					m_swa[2] = (short)(m_swa[2] - m_swa[1] / 2);
+					m_swa[3] = (short)(m_swa[3] + m_swa[1] / 2);
+				}
+				m_iMsgWait = 0;
+				m_bRepaint = 1;
+			}
+			int num3;
+			if (0 > m_swa[2])
+			{
+				num3 = 0;
+			}
+			else
+			{
+				num3 = m_swa[2];
+			}
+			m_swa[2] = (short)num3;
+			int num5;
+			if (0 > m_swa[3])
+			{
+				num5 = 0;
+			}
+			else
+			{
+				num5 = m_swa[3];
+			}
+			m_swa[3] = (short)num5;
+			int num7;
+			if (1023 < m_swa[2])
+			{
+				num7 = 1023;
+			}
+			else
+			{
+				num7 = m_swa[2];
+			}
+			m_swa[2] = (short)num7;
+			int num9;
+			if (1023 < m_swa[3])
+			{
+				num9 = 1023;
+			}
+			else
+			{
+				num9 = m_swa[3];
+			}
+			m_swa[3] = (short)num9;
+			m_swa[6] = (short)(m_swa[2] / 16);
+			m_swa[7] = (short)(m_swa[3] / 16);
+		}
+		int result;
+		if (m_sbaKey[4] == 1)
+		{
+			m_iMsgWait = 0;
+			result = 1;
+		}
+		else if (m_sbaKey[5] == 1)
+		{
+			m_iMsgWait = 0;
+			result = -1;
+		}
+		else
+		{
+			checkFunctionKey();
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// m_iTrainC is the highlighted row and m_iTrainS the scroll offset. Their sum must stay below
+	/// 40 trains.
+	/// </summary>
+	public int checkTrainListKey()
+	{
+		if (m_sbaKey[0] == 1 || (m_sbaKey[0] > 10 && (m_sbaKey[0] & 1) == 1))
+		{
+			m_tuw.m_t.swapColor(m_tuw.getText(m_iWndTrainList, m_iTrainC));
+			var num2 = m_iTrainC;
+			m_iTrainC--;
+			if (num2 == 0)
+			{
+				m_iTrainC = 0;
+				if (m_iTrainS > 0)
+				{
+					m_iTrainS--;
+					putTrainList();
+				}
+			}
+			m_tuw.swapTextColor(m_iWndTrainList, m_iTrainC);
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[1] == 1 || (m_sbaKey[1] > 10 && (m_sbaKey[1] & 1) == 1))
+		{
+			m_tuw.m_t.swapColor(m_tuw.getText(m_iWndTrainList, m_iTrainC));
+			m_iTrainC++;
+			if (m_tuw.getText(m_iWndTrainList, m_iTrainC) == -1)
+			{
+				m_iTrainC--;
+				if (m_iTrainS + m_iTrainC < 39)
+				{
+					m_iTrainS++;
+					putTrainList();
+				}
+			}
+			m_tuw.swapTextColor(m_iWndTrainList, m_iTrainC);
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[2] == 1 || (m_sbaKey[2] > 10 && (m_sbaKey[2] & 1) == 1))
+		{
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[3] == 1 || (m_sbaKey[3] > 10 && (m_sbaKey[3] & 1) == 1))
+		{
+			m_bRepaint = 1;
+		}
+		int result;
+		if (m_sbaKey[4] == 1)
+		{
+			result = 1;
+		}
+		else if (m_sbaKey[5] == 1)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Moves through 48 timetable slots. A step of 1 wraps 0..47. Larger steps stay between
+	/// m_iDiaPF and m_iDiaPF+48.
+	/// </summary>
+	public int checkDiaKey(int iWnd)
+	{
+		if (m_sbaKey[2] == 1 || (m_sbaKey[2] > 10 && (m_sbaKey[2] & 1) == 1))
+		{
+			m_iDiaPos -= m_iDiaPS;
+			if (m_iDiaPS > 1 && m_iDiaPos < m_iDiaPF)
+			{
+				m_iDiaPos += m_iDiaPS;
+			}
+			if (m_iDiaPS == 1 && m_iDiaPos < 0)
+			{
+				m_iDiaPos = 47;
+			}
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[3] == 1 || (m_sbaKey[3] > 10 && (m_sbaKey[3] & 1) == 1))
+		{
+			m_iDiaPos += m_iDiaPS;
+			if (m_iDiaPF == -1 && m_iDiaPos == 48)
+			{
+				m_iDiaPos = 0;
+			}
+			if (m_iDiaPS > 1 && m_iDiaPF != -1)
+			{
+				if (m_iDiaPF <= m_iDiaPos - 48)
+				{
+					m_iDiaPos -= m_iDiaPS;
+				}
+			}
+			if (m_iDiaPF + 48 < m_iDiaPos)
+			{
+				m_iDiaPos -= m_iDiaPS;
+			}
+			m_bRepaint = 1;
+		}
+		var result = checkWndKey(iWnd);
+		return result;
+	}
+
+	/// <summary>
+	/// Returns pos+1 on confirm and -(pos+1) on cancel, so row 0 is never confused with "no key".
+	/// </summary>
+	public int checkWndKey(int iWnd)
+	{
+		if (m_sbaKey[1] == 1)
+		{
+			m_tuw.cmdDown(iWnd);
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[0] == 1)
+		{
+			m_tuw.cmdUp(iWnd);
+			m_bRepaint = 1;
+		}
+		int result;
+		if (m_sbaKey[4] == 1)
+		{
+			result = m_tuw.m_ia2Pos[iWnd] + 1;
+		}
+		else if (m_sbaKey[5] == 1)
+		{
+			result = -m_tuw.m_ia2Pos[iWnd] - 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// m_iYesNoY 0 is the yes/no row; -1 and -2 are the sub rows above it. In train purchase, row
+	/// -1 picks a colour channel and up/down changes that byte of the colour by 1, within 0..255.
+	/// </summary>
+	public int checkYesNoKey(int iWnd, int bSub)
+	{
+		int result;
+		if (iWnd != 0)
+		{
+			if (m_sbaKey[0] == 1 || ((m_sbaKey[0] > 15 && (m_sbaKey[0] & 1) == 1) || m_sbaKey[1] == 1 || (m_sbaKey[1] > 15 && (m_sbaKey[1] & 1) == 1)))
+			{
+				if (m_bBuyTrain != 0 && m_iBuyTrainClr != 0)
+				{
+					var num = 3 - m_iBuyTrainClr;
+					var byteFromInt = getByteFromInt(BuyTrainClr[m_iBuyTrain], num);
+					if (m_sbaKey[0] > 0)
+					{
+						if (byteFromInt < 255)
+						{
+							// num*8 is the bit shift of the chosen channel: channel 1 gives 16
+							// (red), and 3 gives 0 (blue).
+							BuyTrainClr[m_iBuyTrain] += 1 << num * 8;
+						}
+					}
+					else if (byteFromInt > 0)
+					{
+						BuyTrainClr[m_iBuyTrain] -= 1 << num * 8;
+					}
+				}
+				else
+				{
+					if (m_iYesNoY == 0)
+					{
+						m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+						m_tuw.setTextFC(m_iWndYesNo, 1 - m_iYesNoPos, 6710886);
+					}
+					else
+					{
+						m_tuw.swapTextColor(iWnd, m_iYesNoY + 2);
+					}
+					if (m_sbaKey[0] > 0)
+					{
+						if (m_iYesNoY > -2)
+						{
+							m_iYesNoY -= 1;
+						}
+					}
+					else if (m_iYesNoY < 0)
+					{
+						m_iYesNoY++;
+					}
+					if (m_iYesNoY == 0)
+					{
+						m_tuw.setTextFC(m_iWndYesNo, 1 - m_iYesNoPos, 16777215);
+						m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+					}
+					else
+					{
+						m_tuw.swapTextColor(iWnd, m_iYesNoY + 2);
+					}
+				}
+				m_bRepaint = 1;
+			}
+		}
+		if (m_sbaKey[2] == 1 || ((m_sbaKey[2] > 15 && (m_sbaKey[2] & 1) == 1) || (m_sbaKey[3] == 1 || (m_sbaKey[3] > 15 && (m_sbaKey[3] & 1) == 1))))
+		{
+			if (m_iYesNoY == 0)
+			{
+				m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+				m_iYesNoPos = 1 - m_iYesNoPos;
+				m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+			}
+			else if (m_iYesNoY == -1)
+			{
+				if (m_bBuyTrain != 0)
+				{
+					if (m_sbaKey[2] > 0)
+					{
+						if (m_iBuyTrainClr > 0)
+						{
+							m_iBuyTrainClr--;
+						}
+					}
+					else if (m_iBuyTrainClr < 3)
+					{
+						m_iBuyTrainClr++;
+					}
+				}
+			}
+			else if (m_bBuyTrain != 0)
+			{
+				if (m_sbaKey[2] > 0)
+				{
+					if (m_iBuyTrain > 0)
+					{
+						m_iBuyTrain--;
+					}
+				}
+				else if (m_iBuyTrain < 27)
+				{
+					m_iBuyTrain++;
+				}
+			}
+			m_bRepaint = 1;
+		}
+		if (m_sbaKey[4] == 1)
+		{
+			if (m_iYesNoY == 0)
+			{
+				m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+			}
+			else if (bSub != 0)
+			{
+				m_tuw.swapTextColor(iWnd, m_iYesNoY + 2);
+				if (m_iYesNoPos == 0)
+				{
+					m_tuw.setTextFC(m_iWndYesNo, 1 - m_iYesNoPos, 16777215);
+					m_iYesNoY = 0;
+				}
+				else
+				{
+					result = 0;
+					return result;
+				}
+			}
+			else
+			{
+				result = m_iYesNoPos + 1;
+				return result;
+			}
+			m_bYesNo = 0;
+			result = m_iYesNoPos + 1;
+		}
+		else if (m_sbaKey[5] == 1)
+		{
+			if (m_iYesNoY == 0)
+			{
+				m_tuw.swapTextColor(m_iWndYesNo, m_iYesNoPos);
+			}
+			else
+			{
+				m_tuw.swapTextColor(iWnd, m_iYesNoY + 2);
+				m_tuw.setTextFC(m_iWndYesNo, 1 - m_iYesNoPos, 16777215);
+				if (bSub != 0)
+				{
+					m_iYesNoY = 0;
+				}
+			}
+			m_bBuyTrain = 0;
+			m_bYesNo = 0;
+			result = -m_iYesNoPos - 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public void constructRail()
+	{
+		extendRail(getDirection(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9], m_iFY, m_iFX), 1);
+		addFund(-m_sqwCost);
+	}
+
+	/// <summary>
+	/// Takes the first free station slot. All 48 timetable slots are set to 2. Land not already
+	/// owned (type != 0) is charged at its value. The station adds 16000 to assets for 20000 paid.
+	/// Returns -1 when all 80 slots are used.
+	/// </summary>
+	public int constructStation()
+	{
+		var i = 0;
+		while (i < 80)
+		{
+			if (StationY[i] == -1)
+			{
+				break;
+			}
+			i++;
+		}
+		int result;
+		if (i == 80)
+		{
+			result = -1;
+		}
+		else
+		{
+			var num = (int)m_swa[6];
+			var num2 = (int)m_swa[7];
+			StationY[i] = (sbyte)num;
+			StationX[i] = (sbyte)num2;
+			for (int j = 0; j < 48; j++)
+			{
+				StationDD[i * 48 + j] = 2;
+			}
+			StationPLM[i] = 0;
+			StationPTM[i] = 0;
+			if (getMapTyp(num, num2) != 0)
+			{
+				var landValue = getLandValue(num, num2);
+				m_la[3] += landValue;
+				addFund(-landValue);
+			}
+			setMapTyp(num, num2, 5, i);
+			m_la[3] += 16000L;
+			addFund(-20000L);
+			result = i;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Builds the map from RND_get alone, so the same RNG state gives the same map. Type 2 is the
+	/// base cell and type 3 spreads from seeds. Buildings 6/7 and 13/14 are placed, then RndMap is
+	/// shuffled as the visit order for develop().
+	/// </summary>
+	public void createMap()
+	{
+		for (var i = 0; i < 64; i++)
+		{
+			for (var j = 0; j < 64; j++)
+			{
+				setMapTyp(i, j, 2);
+				m_sbaMapVal[i * 64 + j] = 0;
+			}
+		}
+		m_sbaMapTyp[RND_get(64) * 64 + RND_get(64)] = 3;
+		m_sbaMapTyp[RND_get(64) * 64 + RND_get(64)] = 3;
+		var k = 0;
+		while (k < 500)
+		{
+			for (var l = 0; l < 64; l++)
+			{
+				for (var m = 0; m < 64; m++)
+				{
+					if (getMapTyp(l, m) != 2)
+					{
+						continue;
+					}
+					// The growth loops can never end if no type-3 neighbours exist. The two seeds
+					// above guarantee some exist.
+					if ((getMapTyp(l - 1, m) == 3 && RND_get(8) == 0) || (getMapTyp(l + 1, m) == 3 && RND_get(8) == 0) || (getMapTyp(l, m - 1) == 3 && RND_get(8) == 0) || (getMapTyp(l, m + 1) == 3 && RND_get(8) == 0))
+					{
+						setMapTyp(l, m, 3);
+						k++;
+					}
+				}
+			}
+		}
+		var n = 0;
+		while (n < 100)
+		{
+			var num = RND_get(64);
+			var num2 = RND_get(64);
+			if (getMapTyp(num, num2) == 2)
+			{
+				setMapTyp(num, num2, 3);
+				n++;
+			}
+		}
+		var num3 = 0;
+		while (num3 < 500)
+		{
+			for (var num4 = 0; num4 < 64; num4++)
+			{
+				for (var num5 = 0; num5 < 64; num5++)
+				{
+					if (getMapTyp(num4, num5) != 2)
+					{
+						continue;
+					}
+					if ((getMapTyp(num4 - 1, num5) == 3 && RND_get(8) == 0) || (getMapTyp(num4 + 1, num5) == 3 && RND_get(8) == 0) || (getMapTyp(num4, num5 - 1) == 3 && RND_get(8) == 0) || (getMapTyp(num4, num5 + 1) == 3 && RND_get(8) == 0))
+					{
+						setMapTyp(num4, num5, 3);
+						num3++;
+					}
+				}
+			}
+		}
+		var num6 = 0;
+		while (num6 < 24)
+		{
+			var num7 = RND_get(56) + 4;
+			var num8 = RND_get(56) + 4;
+			for (var num9 = 0; num9 < 6; num9++)
+			{
+				var num10 = num7 + RND_get(7) - 3;
+				var num11 = num8 + RND_get(7) - 3;
+				if (getMapTyp(num10, num11) == 2)
+				{
+					// RND_get(5)/4 is 1 only one time in five, so the base level is more common.
+					setMapTyp(num10, num11, RND_get(5) / 4 + 6);
+					num6++;
+				}
+			}
+		}
+		var num12 = 0;
+		while (num12 < 5)
+		{
+			var num13 = RND_get(24) + 20;
+			var num14 = RND_get(24) + 20;
+			if (getMapTyp(num13, num14) == 2)
+			{
+				setMapTyp(num13, num14, RND_get(5) / 4 + 13);
+				num12++;
+			}
+		}
+		for (var num15 = 0; num15 < 4096; num15++)
+		{
+			RndMap[num15] = (short)num15;
+		}
+		for (var num16 = 0; num16 < 4096; num16++)
+		{
+			var num17 = RndMap[num16];
+			var num18 = RND_get(4096);
+			RndMap[num16] = RndMap[num18];
+			RndMap[num18] = num17;
+		}
+	}
+
+	/// <summary>
+	/// One station in 30 per hour may grow a building nearby. Offsets are products of two random
+	/// values, which keeps most growth close to the station. The 16-step loop after it moves land
+	/// value along the shuffled RndMap order and wraps at 4096.
+	/// </summary>
+	public void develop()
+	{
+		for (var i = 0; i < 80; i++)
+		{
+			if (StationY[i] == -1 || RND_get(30) > 0)
+			{
+				continue;
+			}
+			var num2 = 0;
+			var num3 = 256;
+			var num4 = 0;
+			var num5 = StationPDH[i];
+			if (StationPDH[i] < StationPDO[i])
+			{
+				num2 = 1;
+				num5 = StationPDO[i] / 2;
+				num4 = -1;
+				num3 = 160;
+			}
+			if (num5 < 5)
+			{
+				continue;
+			}
+			var value = RND_get(num3) * RND_get(num3) / 4096 * (RND_get(2) * 2 - 1);
+			var value2 = RND_get(num3) * RND_get(num3) / 4096 * (RND_get(2) * 2 - 1);
+			var num = value + StationY[i];
+			var num6 = value2 + StationX[i];
+			var num7 = eviction(num, num6);
+			if (num2 == 1)
+			{
+				if (getMapTyp(num - 1, num6) >= 13)
+				{
+					num4 = 0;
+				}
+				if (getMapTyp(num + 1, num6) >= 13)
+				{
+					num4 = 0;
+				}
+				if (getMapTyp(num, num6 - 1) >= 13)
+				{
+					num4 = 0;
+				}
+				if (getMapTyp(num, num6 + 1) >= 13)
+				{
+					num4 = 0;
+				}
+				if (getMapTyp(num - 1, num6) >= 14)
+				{
+					num5 *= 2;
+				}
+				if (getMapTyp(num + 1, num6) >= 14)
+				{
+					num5 *= 2;
+				}
+				if (getMapTyp(num, num6 - 1) >= 14)
+				{
+					num5 *= 2;
+				}
+				if (getMapTyp(num, num6 + 1) >= 14)
+				{
+					num5 *= 2;
+				}
+			}
+			// Higher demand raises the level, and distance and the cost of clearing the tile
+			// (eviction) lower it. The level is capped at 6.
+			var num8 = Math.sqrt(RND_get(num5)) / (abs(value) * 50 + 10 + abs(value2) * 50) - num7 + num4;
+			if (num8 < 0 || (num8 < num7 && getMapTyp(num, num6) != 3))
+			{
+				continue;
+			}
+			if (num8 >= 6)
+			{
+				num8 = 6;
+			}
+			if (num2 == 0)
+			{
+				StationPDH[i] = 0;
+			}
+			else
+			{
+				StationPDO[i] = 0;
+			}
+			setMapTyp(num, num6, num8 + num2 * 7 + 6);
+			setMapPrm(num, num6, 0);
+		}
+		for (var k = 0; k < 16; k++)
+		{
+			var num9 = RndMap[(int)m_swa[0]];
+			if (m_sbaMapTyp[num9] == 5)
+			{
+				var num10 = m_sbaMapPrm[num9];
+				// Station land rises toward sqrt(passengers)/4, staying below the sbyte limit of
+				// 127. Other cells never fall more than 1 below their best neighbour.
+				if (m_sbaMapVal[num9] < Math.sqrt(StationPLM[num10]) / 4 && m_sbaMapVal[num9] < 127)
+				{
+					addMapVal(num9, 1);
+				}
+				else
+				{
+					addMapVal(num9, -1);
+				}
+			}
+			else
+			{
+				var num11 = searchNeiLandVal(num9);
+				if (m_sbaMapVal[num9] < num11 - 1)
+				{
+					setMapVal(num9, num11 - 1);
+				}
+			}
+			m_swa[0] = (short)(m_swa[0] + 1);
+			if (m_swa[0] == 4096)
+			{
+				m_swa[0] = 0;
+			}
+		}
+	}
+
+	public int searchNeiLandVal(int yx)
+	{
+		var num = yx / 64;
+		var num2 = yx % 64;
+		var num3 = -1;
+		var num4 = getMapVal(num - 1, num2);
+		if (num3 < num4)
+		{
+			num3 = num4;
+		}
+		num4 = getMapVal(num + 1, num2);
+		if (num3 < num4)
+		{
+			num3 = num4;
+		}
+		num4 = getMapVal(num, num2 - 1);
+		if (num3 < num4)
+		{
+			num3 = num4;
+		}
+		num4 = getMapVal(num, num2 + 1);
+		if (num3 < num4)
+		{
+			num3 = num4;
+		}
+		return num3;
+	}
+
+	/// <summary>
+	/// Distance between two of 8 directions on the circle. Example: 1 and 7 differ by 2.
+	/// </summary>
+	public int diffVector(int a, int b)
+	{
+		var num = abs(a - b);
+		int result;
+		if (num < 4)
+		{
+			result = num;
+		}
+		else
+		{
+			result = 8 - num;
+		}
+		return result;
+	}
+
+	public int distance(int a, int b)
+	{
+		var num = StationY[a] - StationY[b];
+		var num2 = StationX[a] - StationX[b];
+		var result = Math.sqrt(num * num + num2 * num2);
+		return result;
+	}
+
+	public void drawArrow()
+	{
+		var num = m_iBlockSize / 2;
+		var vy = getVY(m_iArrow);
+		var vx = getVX(m_iArrow);
+		var num2 = getHeight() - m_swa[4] * m_iBlockSize - num;
+		var num3 = m_swa[5] * m_iBlockSize + num;
+		var array = new int[3];
+		var array2 = new int[3];
+		if (abs(vy) + abs(vx) == 2)
+		{
+			num = num * 2 / 3;
+		}
+		array[0] = num2 - vy * num;
+		array2[0] = num3 + vx * num;
+		num2 += vy * (num - 1);
+		num3 -= vx * (num - 1);
+		array2[1] = num3 + vy * num / 2;
+		array[1] = num2 + vx * num / 2;
+		array2[2] = num3 - vy * num / 2;
+		array[2] = num2 - vx * num / 2;
+		m_tug.setColor(16711680);
+		m_tug.m_g.fillPolygon(array2, array, 3);
+	}
+
+	/// <summary>
+	/// Cost of clearing a tile for a building. Rail, owned land and stations (4, 5, 0) and off-map
+	/// tiles return int.MaxValue, so nothing builds there.
+	/// </summary>
+	public int eviction(int y, int x)
+	{
+		var num = getMapTyp(y, x);
+		int result;
+		if (num == -1)
+		{
+			result = 2147483647;
+		}
+		else
+		{
+			switch (num)
+			{
+				case 4:
+				case 5:
+				case 0:
+					result = 2147483647;
+					break;
+				default:
+					if (num == 2 || num == 1)
+					{
+						result = 0;
+					}
+					else if (num == 3)
+					{
+						result = 2;
+					}
+					else if (num < 13)
+					{
+						result = pow_2(num - 6) * 2;
+					}
+					else
+					{
+						result = pow_2(num - 13) * 2;
+					}
+					break;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Angle between two straight lines in 45-degree steps. There are 4 axes, so the result is
+	/// 0..2.
+	/// </summary>
+	public int getAngle(int pa, int pb)
+	{
+		var num = getDirection(pa);
+		var direction = getDirection(pb);
+		var num2 = abs(num - direction);
+		int result;
+		if (num2 < 2)
+		{
+			result = num2;
+		}
+		else
+		{
+			result = 4 - num2;
+		}
+		return result;
+	}
+
+	public int getClrR(int c)
+	{
+		var byteFromInt = getByteFromInt(c, 2);
+		return byteFromInt;
+	}
+
+	public int getClrG(int c)
+	{
+		var byteFromInt = getByteFromInt(c, 1);
+		return byteFromInt;
+	}
+
+	public int getClrB(int c)
+	{
+		var byteFromInt = getByteFromInt(c, 0);
+		return byteFromInt;
+	}
+
+	/// <summary>
+	/// Channel 2 is not masked, so any bits above 23 come through.
+	/// </summary>
+	public int getByteFromInt(int v, int n)
+	{
+		int result;
+		if (n == 0)
+		{
+			result = (v & 255);
+		}
+		else if (n == 1)
+		{
+			result = (v >> 8 & 255);
+		}
+		else
+		{
+			result = (v >> 16);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Timetable slot from the game clock: 30-minute steps, 48 per day.
+	/// </summary>
+	public int getDiaTime(int ms)
+	{
+		var result = (int)((m_la[0] + ms) / 1000L / 60L / 30L % 48L);
+		return result;
+	}
+
+	/// <summary>
+	/// The extra 256 rounds to the nearest of 8 sectors, which suggests a fixed-point atan2 with
+	/// 512 units per 45 degrees. Sector 8 wraps to 0.
+	/// </summary>
+	public int getDirection(int y, int x, int w, int v)
+	{
+		var num = (Math.atan2(x - v, y - w) + 256) / 512;
+		int result;
+		if (num == 8)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = num;
+		}
+		return result;
+	}
+
+	public int getDirection(int p)
+	{
+		int result;
+		if ((p & 17) != 0)
+		{
+			result = 0;
+		}
+		else if ((p & 34) != 0)
+		{
+			result = 1;
+		}
+		else if ((p & 68) != 0)
+		{
+			result = 2;
+		}
+		else if ((p & 136) != 0)
+		{
+			result = 3;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public int getHour(int ams)
+	{
+		var result = (int)((m_la[0] + ams) / 1000L / 60L / 60L);
+		return result;
+	}
+
+	public int getHour()
+	{
+		var hour = getHour(0);
+		return hour;
+	}
+
+	public int getLandValue(int y, int x)
+	{
+		var result = getLandValue(getMapVal(y, x));
+		return result;
+	}
+
+	public int getLandValue(int v)
+	{
+		var result = pow_2_8(v) / 4;
+		return result;
+	}
+
+	public int getTrainP(int n)
+	{
+		var num = 0;
+		for (var i = 0; i < 16; i++)
+		{
+			num += TrainaPaH[n * 16 + i];
+			num += TrainaPaO[n * 16 + i];
+		}
+		var result = num;
+		return result;
+	}
+
+	/// <summary>
+	/// Index of the lowest set direction bit, or -1 for an empty mask.
+	/// </summary>
+	public int getVector(int d)
+	{
+		int result;
+		if ((d & 1) != 0)
+		{
+			result = 0;
+		}
+		else if ((d & 2) != 0)
+		{
+			result = 1;
+		}
+		else if ((d & 4) != 0)
+		{
+			result = 2;
+		}
+		else if ((d & 8) != 0)
+		{
+			result = 3;
+		}
+		else if ((d & 16) != 0)
+		{
+			result = 4;
+		}
+		else if ((d & 32) != 0)
+		{
+			result = 5;
+		}
+		else if ((d & 64) != 0)
+		{
+			result = 6;
+		}
+		else if ((d & 128) != 0)
+		{
+			result = 7;
+		}
+		else
+		{
+			result = -1;
+		}
+		return result;
+	}
+
+	public int getVectorDiff(int v, int w)
+	{
+		var num = abs(v - w);
+		if (num > 4)
+		{
+			num = 8 - num;
+		}
+		var result = num;
+		return result;
+	}
+
+	public int getVectorDiffFromD(int a, int b)
+	{
+		var vectorDiff = getVectorDiff(getVector(a), getVector(b));
+		return vectorDiff;
+	}
+
+	public int getMapPrm(int y, int x)
+	{
+		int result;
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = m_sbaMapPrm[y * 64 + x];
+		}
+		return result;
+	}
+
+	public int getMapPr2(int y, int x)
+	{
+		int result;
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = m_sbaMapPr2[y * 64 + x];
+		}
+		return result;
+	}
+
+	public int getMapVal(int y, int x)
+	{
+		int result;
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = m_sbaMapVal[y * 64 + x];
+		}
+		return result;
+	}
+
+	public int getMapTrain(int y, int x)
+	{
+		var i = 0;
+		while (i < 40)
+		{
+			if (TrainY[i] == y && TrainX[i] == x)
+			{
+				return i;
+			}
+			i++;
+		}
+		return -1;
+	}
+
+	public int getMapTyp(int y, int x)
+	{
+		int result;
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = m_sbaMapTyp[y * 64 + x];
+		}
+		return result;
+	}
+
+	public int getVX(int d)
+	{
+		int result;
+		if (d == 0 || d == 4)
+		{
+			result = 0;
+		}
+		else if (d < 4)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = -1;
+		}
+		return result;
+	}
+
+	public int getVY(int d)
+	{
+		int result;
+		if (d == 2 || d == 6)
+		{
+			result = 0;
+		}
+		else if (d > 2 && d < 6)
+		{
+			result = -1;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// A new game starts at clock 7776000000 ms with 100000 funds. When the clock reaches
+	/// 323395200000 ms the game ends: it is saved and the ranking is shown.
+	/// </summary>
+	public void startGame(int bNet)
+	{
+		m_sba[2] = 0;
+		m_bCmd = 0;
+		m_bCRail = 0;
+		m_bPointCmd = 0;
+		m_bTrain = 0;
+		m_iTrainC = 0;
+		m_iTrainS = 0;
+		m_iBeforeMonth = 0;
+		m_iFY = -1;
+		m_iArrow = -1;
+		m_iCursor = 1;
+		m_iTrainNo = -1;
+		if (m_tuw.m_ia2Pos[m_iWndTitleMenu] != 0)
+		{
+			if (loadGame(1, bNet) != 0)
+			{
+				setFund();
+			}
+			else
+			{
+				m_sba[2] = 0;
+				m_iState = 2;
+				m_tuw.startCmd(m_iWndTitleMenu);
+				m_bRepaint = 1;
+				return;
+			}
+		}
+		else
+		{
+			m_sba[4] = 12;
+			m_la[0] = 7776000000L;
+			m_la[3] = 0L;
+			m_swa[8] = -1;
+			m_swa[9] = -1;
+			m_swa[1] = 7;
+			m_swa[4] = 9;
+			m_swa[5] = 9;
+			m_swa[6] = 8;
+			m_swa[7] = 8;
+			m_swa[2] = 136;
+			m_swa[3] = 136;
+			setFund(100000L);
+			m_swa[0] = 0;
+			m_la[2] = 0L;
+			createMap();
+			for (var i = 0; i < 40; i++)
+			{
+				TrainY[i] = -2;
+			}
+			for (var j = 0; j < 64; j++)
+			{
+				PointY[j] = -1;
+			}
+			for (var k = 0; k < 80; k++)
+			{
+				StationY[k] = -1;
+			}
+			for (var l = 0; l < 28; l++)
+			{
+				var num = l % 3;
+				var num2 = l / 3 % 3;
+				var num3 = l / 9;
+				// Purchase colours step down from white in three channel groups over a 3x3x3 grid.
+				// Entry 27 repeats the pattern.
+				BuyTrainClr[l] = 16777215 - num * 2236928 - num2 * 2228258 - num3 * 8738;
+			}
+		}
+		renewBlockSize(0);
+		putDT();
+		m_iState = 10;
+		m_bRepaint = 1;
+		if (m_la[0] == 323395200000L && m_sba[2] == 0)
+		{
+			saveGame(1, 0);
+			drawRank();
+			m_iState = 11;
+		}
+	}
+
+	/// <summary>
+	/// Block size is the short screen side * 8 / zoom / 20, never under max(3, side/64). The cursor
+	/// is pulled in until it fits. Returns 1 if the size changed, or if zooming in was blocked at
+	/// the minimum.
+	/// </summary>
+	public byte renewBlockSize(int a)
+	{
+		m_tuw.m_iaY[m_iWndFund] = getHeight() - m_fontM.getHeight() * 13 / 6;
+		var num4 = m_iBlockSize;
+		m_swa[1] += (short)a;
+		if (m_swa[1] < 1)
+		{
+			m_swa[1] = 7;
+		}
+		var num = (getHeight() < getWidth()) ? getHeight() : getWidth();
+		var num2 = (3 > num / 64) ? 3 : (num / 64);
+		var num3 = (num * 8 / m_swa[1] / 20 > num2) ? (num * 8 / m_swa[1] / 20) : num2;
+		m_iBlockSize = num3;
+		while (getHeight() < (m_swa[4] + 1) * m_iBlockSize + m_fontM.getHeight())
+		{
+			m_swa[4] -= 1;
+			m_swa[6] -= 1;
+		}
+		while (getWidth() < (m_swa[5] + 1) * m_iBlockSize)
+		{
+			m_swa[5] -= 1;
+			m_swa[7] -= 1;
+		}
+		byte result;
+		if (num4 == m_iBlockSize)
+		{
+			result = (byte)((m_iBlockSize == num2 && a > 0) ? 1 : 0);
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Advances at most one hour per step and stops on each hour boundary so passengers and growth
+	/// update hourly. It stops early if a train event took less time than asked, or at the end
+	/// time.
+	/// </summary>
+	public void nextFrame(int ms)
+	{
+		var num = Module1.timeGetTime();
+		if (m_iMsgWait > 0)
+		{
+			m_iMsgWait--;
+			if (m_iMsgWait == 0)
+			{
+				m_bRepaint = 1;
+			}
+		}
+		if (ms == 0 || m_sba[3] > 0)
+		{
+			return;
+		}
+		do
+		{
+			var num2 = (ms < 3600000) ? ms : 3600000;
+			var num3 = getHour(num2);
+			if (getHour() != num3)
+			{
+				num2 = (int)(num3 * 1000L * 60L * 60L - m_la[0]);
+				renewPassenger((int)(num3 % 24L));
+				develop();
+			}
+			var num4 = advanceTrain(num2, num);
+			m_la[0] += num4;
+			ms -= num4;
+			if (m_la[0] == 323395200000L)
+			{
+				break;
+			}
+			if (num4 != num2)
+			{
+				break;
+			}
+		}
+		while (ms > 0);
+		putDT();
+	}
+
+	public void getTimeString(ref J_String a, long t)
+	{
+		Calendar @object = null;
+		@object = Calendar.getInstance();
+		@object.setTimeInMillis(t);
+		getTimeString_main(ref a, @object);
+	}
+
+	public void getTimeString_main(ref J_String a, Calendar c)
+	{
+		createTimeString(ref a, c.@get(1), c.@get(2));
+	}
+
+	public void paint(Graphics g)
+	{
+		J_String b = default;
+		if (m_iState < 2)
+		{
+			return;
+		}
+		if (m_b2IME == 0)
+		{
+			m_bPaint = 1;
+			g.@lock();
+			m_tug.m_g = g;
+			m_tuw.m_t.m_tug = m_tug;
+			m_tuw.m_tug = m_tuw.m_t.m_tug;
+			m_tug.setFont(m_fontM);
+			switch (m_iState - 2)
+			{
+				case 0:
+					m_tuw.put(m_iWndTitleBG);
+					m_tuw.put(m_iWndTitleMenu);
+					break;
+				case 1:
+					m_tuw.put(m_iWndTitleBG);
+					m_tuw.put(m_iWndTitleSonotaA);
+					break;
+				case 2:
+					m_tuw.put(m_iWndTitleBG);
+					m_tuw.ll(m_iWndTitleLogin, 4, new J_String(LoginID));
+					toAsterString(ref b, LoginPass);
+					m_tuw.setString(m_iWndTitleLogin, 5, b);
+					m_tuw.put(m_iWndTitleLogin);
+					m_tuw.setY(m_iWndYesNo, getHeight() * 3 / 5);
+					m_tuw.put(m_iWndYesNo);
+					if (m_iMsgWait != 0)
+					{
+						m_tuw.put(m_iWndMsg);
+					}
+					break;
+				case 3:
+					m_tuw.put(m_iWndTitleBG);
+					m_tuw.put(m_iWndTitleLogin);
+					m_tuw.put(m_iWndMsg);
+					break;
+				case 4:
+					m_tuw.put(m_iWndTitleBG);
+					m_tuw.put(m_iWndTitleSonotaB);
+					break;
+				case 5:
+				case 6:
+					m_tuw.put(m_iWndMsg);
+					break;
+				case 7:
+					m_tug.setColor(0);
+					g.fillRect(0, 0, getWidth(), getHeight());
+					break;
+				case 8:
+					if ((m_bCmd == 0 && m_bPointDia == 0 && m_bStationDia == 0) || m_bRepaint == 0)
+					{
+						putMap(g);
+					}
+					m_tuw.put(m_iWndDate);
+					m_tuw.put(m_iWndTime);
+					if (m_bCmd != 0)
+					{
+						m_tuw.put(m_iWndCmd);
+						if (m_bCRail != 0)
+						{
+							m_tuw.put(m_iWndCRail);
+						}
+						if (m_bCTrain != 0)
+						{
+							m_tuw.put(m_iWndCTrain);
+						}
+						if (m_bCStation != 0)
+						{
+							m_tuw.put(m_iWndCStation);
+						}
+						if (m_bCTochi != 0)
+						{
+							m_tuw.put(m_iWndCTochi);
+						}
+						if (m_bCFunc != 0)
+						{
+							m_tuw.put(m_iWndCFunc);
+						}
+					}
+					if (m_bCTrain != 0)
+					{
+						m_tuw.put(m_iWndCTrain);
+					}
+					if ((m_sba[5] & 1) != 0)
+					{
+						m_tuw.put(m_iWndFund);
+					}
+					if (m_iCursor != 0)
+					{
+						putCursor(g);
+					}
+					else if (m_iFY != -1)
+					{
+						putPlan();
+					}
+					if (m_bTrain != 0)
+					{
+						m_tuw.put(m_iWndTrainList);
+					}
+					if (m_iArrow != -1)
+					{
+						drawArrow();
+					}
+					if (m_bPointDia != 0)
+					{
+						putPointDia();
+					}
+					if (m_bStationDia != 0)
+					{
+						putStationDia();
+					}
+					if (m_bTrainCmd != 0)
+					{
+						m_tuw.put(m_iWndTrainCmd);
+					}
+					if (m_iTrainNo != -1)
+					{
+						putTrainState();
+						m_tuw.put(m_iWndTrainState);
+					}
+					if (m_bBuyTrain != 0)
+					{
+						putBuyTrain();
+						m_tuw.put(m_iWndBuyTrain);
+					}
+					if (m_iMsgWait != 0)
+					{
+						m_tuw.put(m_iWndMsg);
+					}
+					if (m_bYesNo != 0)
+					{
+						m_tuw.setY(m_iWndYesNo, getHeight() * 3 / 5);
+						m_tuw.put(m_iWndYesNo);
+					}
+					break;
+				case 9:
+					putMap(g);
+					m_tuw.put(m_iWndDate);
+					m_tuw.put(m_iWndTime);
+					m_tuw.put(m_iWndRank);
+					if (m_la[4] < m_la[1] + m_la[3])
+					{
+						m_tuw.setY(m_iWndYesNo, getHeight() / 2 + m_fontM.getHeight() * 6 / 2);
+						m_tuw.put(m_iWndYesNo);
+					}
+					break;
+				case 10:
+					m_tuw.put(m_iWndEntryMain);
+					m_tuw.put(m_iWndEntryCmd);
+					break;
+				case 11:
+					putMap(g);
+					m_tuw.put(m_iWndDate);
+					m_tuw.put(m_iWndTime);
+					m_tuw.put(m_iWndRank);
+					break;
+				case 12:
+					m_tuw.put(m_iWndRankResultMain);
+					m_tuw.put(m_iWndRankResultCmd);
+					break;
+			}
+			g.unlock(1);
+			m_bRepaint = 0;
+			m_bPaint = 0;
+		}
+	}
+
+	/// <summary>
+	/// Walks the rectangle between (y,x) and (w,v) in either direction. s &gt;= -1 prices buyable
+	/// cells and sets the type when s &gt;= 0. s &lt; -1 prices owned (type 0) cells, and s == -3
+	/// sells them back as type 1.
+	/// </summary>
+	public void selectRegion(int y, int x, int w, int v, int s)
+	{
+		m_sqwCost = 0L;
+		m_tug.setColor(6710886);
+		var num = y;
+		while (true)
+		{
+			var num2 = x;
+			while (true)
+			{
+				var num3 = num + m_swa[8];
+				var num4 = num2 + m_swa[9];
+				if (s >= -1)
+				{
+					if (isBuyLand(num3, num4) != 0)
+					{
+						m_tug.m_g.drawRect(num2 * m_iBlockSize, getHeight() - (num + 1) * m_iBlockSize, m_iBlockSize, m_iBlockSize);
+						m_sqwCost += getLandValue(num + m_swa[8], num2 + m_swa[9]);
+						var num5 = getMapTyp(num3, num4);
+						if (num5 == 3)
+						{
+							m_sqwCost += 100L;
+						}
+						if (num5 >= 6 && num5 <= 12)
+						{
+							m_sqwCost += pow_2(num5 - 6) * (num5 + 2 - 6) * 200;
+						}
+						if (num5 >= 13 && num5 <= 19)
+						{
+							m_sqwCost += pow_2(num5 - 13) * (num5 + 2 - 13) * 200;
+						}
+						if (s >= 0)
+						{
+							setMapTyp(num3, num4, s);
+						}
+					}
+				}
+				else if (getMapTyp(num3, num4) == 0)
+				{
+					m_tug.m_g.drawRect(num2 * m_iBlockSize, getHeight() - (num + 1) * m_iBlockSize, m_iBlockSize, m_iBlockSize);
+					m_sqwCost += getLandValue(num + m_swa[8], num2 + m_swa[9]);
+					if (s == -3)
+					{
+						setMapTyp(num3, num4, 1);
+					}
+				}
+				if (num2 == v)
+				{
+					break;
+				}
+				num2 += getSign(v - x);
+			}
+			if (num == w)
+			{
+				break;
+			}
+			num += getSign(w - y);
+		}
+	}
+
+	public byte isBuyLand(int y, int x)
+	{
+		var mapTyp = getMapTyp(y, x);
+		byte result;
+		if (mapTyp == 0)
+		{
+			result = 0;
+		}
+		else if (mapTyp == 4)
+		{
+			result = 0;
+		}
+		else if (mapTyp == 5)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+
+	public unsafe void putMap3D()
+	{
+		Graphics3D graphics3D = null;
+		Light light = null;
+		Light light2 = null;
+		Transform transform3 = null;
+		Transform transform4 = null;
+		Transform transform5 = null;
+		Vector3D vector3D = null;
+		Vector3D vector3D2 = null;
+		Vector3D vector3D3 = null;
+		graphics3D = m_tug.m_g3;
+		Module1.wglMakeCurrent(m_gl.m_hDC, Module1.g_hRC);
+		Module1.glClear(16640u);
+		Module1.glLoadIdentity();
+		int num;
+		int num2;
+		if (getWidth() < getHeight())
+		{
+			num = m_swa[1] * 32;
+			num2 = m_swa[1] * 32 * getHeight() / getWidth();
+		}
+		else
+		{
+			num = m_swa[1] * 32 * getWidth() / getHeight();
+			num2 = m_swa[1] * 32;
+		}
+		graphics3D.setParallelView(num, num2);
+		vector3D = new Vector3D((float)(m_swa[3] - 1000), (float)(m_swa[2] - 1000), 900f);
+		vector3D2 = new Vector3D((float)m_swa[3], (float)m_swa[2], 0f);
+		vector3D3 = new Vector3D(0f, 0f, 1f);
+		m_trans.lookAt(vector3D, vector3D2, vector3D3);
+		graphics3D.setTransform(m_trans);
+		light = new Light();
+		light.setMode(128);
+		light.setColor(16777215);
+		light.setIntensity(4f);
+		graphics3D.addLight(light, null);
+		// Sun position from the time of day. num3 is ms from noon, and the second light exists
+		// only more than 1 hour away from the day's edges.
+		var num3 = (int)(m_la[0] % 86400000L);
+		num3 = 43200000 - num3;
+		var num4 = 32400000 - abs(num3);
+		if (num4 > 3600000)
+		{
+			light2 = new Light();
+			light2.setMode(129);
+			light2.setColor(16777215);
+			light2.setIntensity((float)(0.8199999928474426 - 3.24e+07 / (float)num4 / 11d));
+			light2.setVector(new Vector3D((float)(-(float)num3 / 1000d / 60d / 60d), 2f, -3f));
+			graphics3D.addLight(light2, null);
+		}
+		graphics3D.renderObject3D(m_prSea, null);
+		for (var i = 0; i < 8; i++)
+		{
+			for (var j = 0; j < 8; j++)
+			{
+				// The ground is 64 pieces. i*64/8 = i*8 gives row-major order over an 8x8 grid.
+				var num5 = i * 64 / 8 + j;
+				graphics3D.renderObject3D(m_praGround[num5], null);
+			}
+		}
+		for (var k = 0; k < 64; k++)
+		{
+			for (var l = 0; l < 64; l++)
+			{
+				var num6 = getMapTyp(k, l);
+				if (num6 < 6 || num6 > 19)
+				{
+					continue;
+				}
+				transform4 = new Transform();
+				transform4.translate(l * 16 + 8, k * 16 + 8, 0f);
+				graphics3D.renderObject3D(m_praBuilding[num6 - 6], transform4);
+			}
+		}
+		for (var m = 0; m < 80; m++)
+		{
+			if (StationY[m] < 0)
+			{
+				continue;
+			}
+			transform5 = new Transform();
+			transform5.translate(StationX[m] * 16 + 8, StationY[m] * 16 + 8, 0f);
+			graphics3D.renderObject3D(m_prPlatform, transform5);
+		}
+		for (var n = 0; n < 40; n++)
+		{
+			if (TrainY[n] < 0)
+			{
+				continue;
+			}
+			setPrimitiveTrainClr(TrainClr[n]);
+			transform3 = new Transform();
+			transform3.translate(TrainX[n] * 16 + 8, TrainY[n] * 16 + 8, 0f);
+			transform3.rotate(0f, 0f, 1f, -TrainV[n] * 45);
+			graphics3D.renderObject3D(m_prTrain, transform3);
+		}
+		if (m_bTrainLock == 0)
+		{
+			set3dCursor();
+			graphics3D.renderObject3D(m_prCursorP, null);
+			graphics3D.renderObject3D(m_prCursorW, null);
+		}
+		graphics3D.flushBuffer();
+	}
+
+	public void set3dCursor()
+	{
+		var array = m_prCursorP.getVertexArray();
+		array[0] = m_swa[3];
+		array[1] = m_swa[2];
+		array[2] = 0;
+		array[3] = m_swa[3] + 5;
+		array[4] = m_swa[2] + -5;
+		array[5] = 30;
+		array[6] = m_swa[3] + -5;
+		array[7] = m_swa[2] + 5;
+		array[8] = 30;
+		var num6 = m_swa[6] * 16;
+		var num7 = m_swa[7] * 16;
+		array = m_prCursorW.getVertexArray();
+		array[0] = num7 + 1;
+		array[1] = num6 + 1;
+		array[2] = 1;
+		array[3] = num7 + 15;
+		array[4] = num6 + 1;
+		array[5] = 1;
+		array[6] = num7 + 15;
+		array[7] = num6 + 1;
+		array[8] = 1;
+		array[9] = num7 + 15;
+		array[10] = num6 + 15;
+		array[11] = 1;
+		array[12] = num7 + 15;
+		array[13] = num6 + 15;
+		array[14] = 1;
+		array[15] = num7 + 1;
+		array[16] = num6 + 15;
+		array[17] = 1;
+		array[18] = num7 + 1;
+		array[19] = num6 + 15;
+		array[20] = 1;
+		array[21] = num7 + 1;
+		array[22] = num6 + 1;
+		array[23] = 1;
+		array[24] = num7 + 2;
+		array[25] = num6 + 2;
+		array[26] = 1;
+		array[27] = num7 + 14;
+		array[28] = num6 + 2;
+		array[29] = 1;
+		array[30] = num7 + 14;
+		array[31] = num6 + 2;
+		array[32] = 1;
+		array[33] = num7 + 14;
+		array[34] = num6 + 14;
+		array[35] = 1;
+		array[36] = num7 + 14;
+		array[37] = num6 + 14;
+		array[38] = 1;
+		array[39] = num7 + 2;
+		array[40] = num6 + 14;
+		array[41] = 1;
+		array[42] = num7 + 2;
+		array[43] = num6 + 14;
+		array[44] = 1;
+		array[45] = num7 + 2;
+		array[46] = num6 + 2;
+		array[47] = 1;
+	}
+
+	public unsafe void putMsg(sbyte* s, int t)
+	{
+		J_String a = null;
+		a = new J_String(s);
+		J_String b = new J_String(a);
+		putMsg(b, t);
+	}
+
+	public void putMsg(J_String s, int t)
+	{
+		var a = new J_String(s);
+		m_tuw.setString(m_iWndMsg, 0, a);
+		m_iMsgWait = t;
+	}
+
+	public void putPlan()
+	{
+		var num = m_swa[4] * m_iBlockSize + m_fontM.getHeight();
+		var num2 = m_swa[5] * m_iBlockSize;
+		var num3 = m_iFY - m_swa[8];
+		var num4 = m_iFX - m_swa[9];
+		var num5 = num3 * m_iBlockSize + m_fontM.getHeight();
+		var num6 = num4 * m_iBlockSize;
+		extendRail(getDirection(num, num2, num5, num6), 0);
+	}
+
+	public void putDiaGraduation()
+	{
+		var num = m_tuw.m_iaY[m_iWndDia] + m_iDiaSize * 7;
+		var num2 = m_tuw.m_iaX[m_iWndDia] + m_iDiaSize * 4;
+		m_tug.setColor(16777215);
+		for (var i = 0; i <= m_iDiaSize * 5; i += m_iDiaSize * 5)
+		{
+			m_tug.m_g.drawLine(num2, num + i, num2 + m_iDiaSize * 48, num + i);
+		}
+		for (var j = 0; j <= m_iDiaSize * 48; j += m_iDiaSize * 4)
+		{
+			m_tug.m_g.drawLine(num2 + j, num, num2 + j, num + m_iDiaSize * 5);
+		}
+	}
+
+	public void putDiaMain()
+	{
+		m_tuw.put(m_iWndDia);
+		putDiaGraduation();
+	}
+
+	public void putPointDia()
+	{
+		putDiaMain();
+		putDiaData(toASBFromABit(PointDD, searchPointIndex() * 6, 6), 0);
+		if (m_bPointCmd != 0)
+		{
+			m_tuw.put(m_iWndPointCmd);
+		}
+	}
+
+	public void putStationDia()
+	{
+		putDiaMain();
+		putDiaData(StationDD, searchStationIndex() * 48);
+		putStationState();
+		if (m_bStationCmd != 0)
+		{
+			m_tuw.put(m_iWndStationCmd);
+			m_tuw.put(m_iWndStationState);
+		}
+	}
+
+	public void putRail(int y, int x, int t, int c)
+	{
+		var num = m_iBlockSize / 2;
+		var num2 = getHeight() - (y * m_iBlockSize + num);
+		var num3 = x * m_iBlockSize + num;
+		if ((t & 1) != 0)
+		{
+			putRail_main(num2, num3, -num, 0, c);
+		}
+		if ((t & 2) != 0)
+		{
+			putRail_main(num2, num3, -num, num, c);
+		}
+		if ((t & 4) != 0)
+		{
+			putRail_main(num2, num3, 0, num, c);
+		}
+		if ((t & 8) != 0)
+		{
+			putRail_main(num2, num3, num, num, c);
+		}
+		if ((t & 16) != 0)
+		{
+			putRail_main(num2, num3, num, 0, c);
+		}
+		if ((t & 32) != 0)
+		{
+			putRail_main(num2, num3, num, -num, c);
+		}
+		if ((t & 64) != 0)
+		{
+			putRail_main(num2, num3, 0, -num, c);
+		}
+		if ((t & 128) != 0)
+		{
+			putRail_main(num2, num3, -num, -num, c);
+		}
+		// A single direction bit is a dead end and gets a black stop marker.
+		if (countBitByte(t) == 1)
+		{
+			m_tug.setColor(0);
+			m_tug.m_g.fillRect(num3 - 2, num2 - 2, 5, 5);
+		}
+	}
+
+	/// <summary>
+	/// Draws two black edge lines one pixel either side, offset across the line direction, and then
+	/// the coloured centre line.
+	/// </summary>
+	public void putRail_main(int y, int x, int w, int v, int c)
+	{
+		var num = 0;
+		var num2 = 0;
+		var num3 = 0;
+		var num4 = 0;
+		if (v == 0)
+		{
+			num = -1;
+			num3 = 1;
+		}
+		else if (w == 0)
+		{
+			num2 = -1;
+			num4 = 1;
+		}
+		else if (v * w > 0)
+		{
+			num2 = 1;
+			num3 = 1;
+		}
+		else
+		{
+			num2 = -1;
+			num3 = 1;
+		}
+		m_tug.setColor(0);
+		m_tug.m_g.drawLine(x + num, y + num2, x + v + num, y + w + num2);
+		m_tug.m_g.drawLine(x + num3, y + num4, x + v + num3, y + w + num4);
+		m_tug.setColor(c);
+		m_tug.m_g.drawLine(x, y, x + v, y + w);
+	}
+
+	public void readDIS(DataInputStream dis, int[] v)
+	{
+		for (var i = 0; i < v.Length; i++)
+		{
+			v[i] = dis.readInt();
+		}
+	}
+
+	public void readDIS(DataInputStream dis, short[] v)
+	{
+		for (var i = 0; i < v.Length; i++)
+		{
+			v[i] = dis.readShort();
+		}
+	}
+
+	public void readDIS(DataInputStream dis, long[] v)
+	{
+		for (var i = 0; i < v.Length; i++)
+		{
+			v[i] = dis.readLong();
+		}
+	}
+
+	/// <summary>
+	/// Clears the reverse bit on each neighbour, dropping neighbours whose mask becomes empty.
+	/// Removing a tile with 3 directions also frees its junction point.
+	/// </summary>
+	public void removeRail()
+	{
+		var mapPrm = getMapPrm(m_swa[6], m_swa[7]);
+		if ((mapPrm & 1) != 0)
+		{
+			removeRail_main(16, 1, 0);
+		}
+		if ((mapPrm & 2) != 0)
+		{
+			removeRail_main(32, 1, 1);
+		}
+		if ((mapPrm & 4) != 0)
+		{
+			removeRail_main(64, 0, 1);
+		}
+		if ((mapPrm & 8) != 0)
+		{
+			removeRail_main(128, -1, 1);
+		}
+		if ((mapPrm & 16) != 0)
+		{
+			removeRail_main(1, -1, 0);
+		}
+		if ((mapPrm & 32) != 0)
+		{
+			removeRail_main(2, -1, -1);
+		}
+		if ((mapPrm & 64) != 0)
+		{
+			removeRail_main(4, 0, -1);
+		}
+		if ((mapPrm & 128) != 0)
+		{
+			removeRail_main(8, 1, -1);
+		}
+		setMapTyp(m_swa[6], m_swa[7], 0);
+		addFund(-100L);
+		if (countBitByte(mapPrm) == 3)
+		{
+			PointY[searchPointIndex()] = -1;
+		}
+	}
+
+	/// <summary>
+	/// p is the opposite direction bit as seen from the neighbour, for example bit 1 here and bit
+	/// 16 there.
+	/// </summary>
+	public void removeRail_main(int p, int w, int v)
+	{
+		var num = m_swa[6] + w;
+		var num2 = m_swa[7] + v;
+		setMapPrm(num, num2, getMapPrm(num, num2) ^ p);
+		if (getMapPrm(num, num2) == 0)
+		{
+			setMapTyp(num, num2, 0);
+		}
+	}
+
+	public void removeStation()
+	{
+		StationY[searchStationIndex()] = -1;
+		setMapTyp(m_swa[6], m_swa[7], 0);
+		addFund(-1000L);
+	}
+
+	/// <summary>
+	/// Passenger values decay each hour by 1/8 plus 8, floored at 0. At hour 0 idle buildings may
+	/// revert to type 2, and they become more likely to after longer idle periods.
+	/// </summary>
+	public void renewPassenger(int nt)
+	{
+		for (var i = 0; i < 64; i++)
+		{
+			for (var j = 0; j < 64; j++)
+			{
+				var mapTyp = getMapTyp(i, j);
+				var num2 = -1;
+				if (mapTyp >= 6 && mapTyp <= 12)
+				{
+					num2 = mapTyp - 6;
+				}
+				if (mapTyp >= 13 && mapTyp <= 19)
+				{
+					num2 = mapTyp - 13;
+				}
+				if (num2 == -1)
+				{
+					continue;
+				}
+				addMapPr2(i, j, -getMapPr2(i, j) / 8 - 8);
+				if (getMapPr2(i, j) < 0)
+				{
+					setMapPr2(i, j, 0);
+				}
+				if (getMapPrm(i, j) > 0)
+				{
+					addMapPrm(i, j, -getMapPrm(i, j) / 8 - 8);
+					if (getMapPrm(i, j) < 0)
+					{
+						setMapPrm(i, j, 0);
+					}
+					continue;
+				}
+				if (nt != 0)
+				{
+					continue;
+				}
+				if (RND_get(3000) < -getMapPrm(i, j))
+				{
+					setMapTyp(i, j, 2);
+				}
+				if (getMapPrm(i, j) > -(mapTyp - num2))
+				{
+					addMapPrm(i, j, -1);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Boards passengers at the stop station into the first empty group. Counts run in 1/16 units,
+	/// which is why the result is shifted right by 4. Boarding stops once the train would hold 250.
+	/// No change when all 16 groups are full.
+	/// </summary>
+	public void takeTrain(int n, int sms)
+	{
+		var num5 = 0;
+		var i = 0;
+		while (i < 16)
+		{
+			var num4 = TrainaPaO[n * 16 + i] + TrainaPaH[n * 16 + i];
+			if (num4 == 0)
+			{
+				break;
+			}
+			num5 += num4;
+			i++;
+		}
+		if (i == 16)
+		{
+			return;
+		}
+		i += n * 16;
+		var num = searchStopStation(n);
+		var num6 = StationY[num];
+		var num7 = StationX[num];
+		TrainaSS[i] = (sbyte)num;
+		var num2 = 0;
+		var num3 = 0;
+		for (var j = 1; j < 16; j++)
+		{
+			for (var num11 = -j; num11 <= j; num11++)
+			{
+				var num12 = abs(num11) - j;
+				var num13 = takeTrain_main(num6 + num11, num7 + num12, j, sms, 0);
+				num3 += num13;
+				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				{
+					break;
+				}
+				num13 = takeTrain_main(num6 + num11, num7 + num12, j, sms, 1);
+				num2 += num13;
+				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				{
+					break;
+				}
+				if (num12 == 0)
+				{
+					continue;
+				}
+				num13 = takeTrain_main(num6 + num11, num7 - num12, j, sms, 0);
+				num3 += num13;
+				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				{
+					break;
+				}
+				num13 = takeTrain_main(num6 + num11, num7 - num12, j, sms, 1);
+				num2 += num13;
+				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				{
+					break;
+				}
+			}
+		}
+		TrainaPaH[i] = (short)(num3 >> 4);
+		TrainaPaO[i] = (short)(num2 >> 4);
+	}
+
+	public void writeDOS(DataOutputStream dos, long[] dt)
+	{
+		for (var i = 0; i < dt.Length; i++)
+		{
+			dos.writeLong(dt[i]);
+		}
+	}
+
+	public void writeDOS(DataOutputStream dos, int[] dt)
+	{
+		for (var i = 0; i < dt.Length; i++)
+		{
+			dos.writeInt(dt[i]);
+		}
+	}
+
+	public void writeDOS(DataOutputStream dos, short[] dt)
+	{
+		for (var i = 0; i < dt.Length; i++)
+		{
+			dos.writeShort(dt[i]);
+		}
+	}
+
+	public void writeDOS(DataOutputStream dos, sbyte[] dt)
+	{
+		dos.write(dt, 0, dt.Length);
+	}
+
+	public int searchPointIndex(int y, int x)
+	{
+		var i = 0;
+		while (i < 64)
+		{
+			if (PointY[i] == y && PointX[i] == x)
+			{
+				return i;
+			}
+			i++;
+		}
+		return -1;
+	}
+
+	public int searchPointIndex()
+	{
+		var result = searchPointIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
+		return result;
+	}
+
+	public int searchStationIndex(int y, int x)
+	{
+		var i = 0;
+		while (i < 80)
+		{
+			if (StationY[i] == y && StationX[i] == x)
+			{
+				return i;
+			}
+			i++;
+		}
+		return -1;
+	}
+
+	public int searchStationIndex()
+	{
+		var result = searchStationIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
+		return result;
+	}
+
+	/// <summary>
+	/// Looks for a station to the right of the train's direction (+2) and then to the left (+6,
+	/// i.e. -2 mod 8).
+	/// </summary>
+	public int searchStopStation(int n)
+	{
+		var num = TrainV[n] + 2 & 7;
+		var y = TrainY[n] + getVY(num);
+		var x = TrainX[n] + getVX(num);
+		var num2 = searchStationIndex(y, x);
+		int result;
+		if (num2 != -1)
+		{
+			result = num2;
+		}
+		else
+		{
+			num = TrainV[n] + 6 & 7;
+			y = TrainY[n] + getVY(num);
+			x = TrainX[n] + getVX(num);
+			num2 = searchStationIndex(y, x);
+			if (num2 != -1)
+			{
+				result = num2;
+			}
+			else
+			{
+				result = -1;
+			}
+		}
+		return result;
+	}
+
+	public void addFund(long l)
+	{
+		setFund(m_la[1] + l);
+	}
+
+	public void setFund(long l)
+	{
+		m_la[1] = l;
+		setFund();
+	}
+
+	public void setMapTyp(int y, int x, int t, int p)
+	{
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			return;
+		}
+		m_sbaMapTyp[y * 64 + x] = (sbyte)t;
+		m_sbaMapPrm[y * 64 + x] = (sbyte)p;
+		setMapTyp3D(y, x);
+	}
+
+	public void setMapTyp(int y, int x, int t)
+	{
+		setMapTyp(y, x, t, 0);
+	}
+
+	public void addMapPrm(int y, int x, int a)
+	{
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			return;
+		}
+		m_sbaMapPrm[y * 64 + x] = (sbyte)(m_sbaMapPrm[y * 64 + x] + a);
+	}
+
+	public void addMapPr2(int y, int x, int a)
+	{
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			return;
+		}
+		m_sbaMapPr2[y * 64 + x] = (sbyte)(m_sbaMapPr2[y * 64 + x] + a);
+	}
+
+	public void setMapPrm(int y, int x, int p)
+	{
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			return;
+		}
+		m_sbaMapPrm[y * 64 + x] = (sbyte)p;
+	}
+
+	public void setMapPr2(int y, int x, int p)
+	{
+		if (y < 0 || y >= 64 || x < 0 || x >= 64)
+		{
+			return;
+		}
+		m_sbaMapPr2[y * 64 + x] = (sbyte)p;
+	}
+
+	public void addMapVal(int yx, int a)
+	{
+		setMapVal(yx, m_sbaMapVal[yx] + a);
+	}
+
+	/// <summary>
+	/// For owned, rail and station tiles (0, 4, 5), the asset total follows the change in land
+	/// value.
+	/// </summary>
+	public void setMapVal(int yx, int p)
+	{
+		var num = yx / 64;
+		var num2 = yx % 64;
+		var mapTyp = getMapTyp(num, num2);
+		switch (mapTyp)
+		{
+			case 4:
+			case 5:
+			case 0:
+				m_la[3] -= getLandValue(num, num2);
+				m_la[3] += getLandValue(p);
+				break;
+		}
+		m_sbaMapVal[yx] = (sbyte)p;
+	}
+
+	public void setPrimitiveTrainClr(int c)
+	{
+		var array = m_prTrain.getColorArray();
+		array[4] = c;
+		array[3] = c;
+		array[2] = c;
+		array[1] = c;
+		array[0] = c;
+	}
+
+	/// <summary>
+	/// Switching back from 3D centres the cursor on the 3D focus cell. The view offset is adjusted
+	/// so the cursor cell stays within 0..63.
+	/// </summary>
+	public void to2D()
+	{
+		if (m_sba[6] == 0)
+		{
+			return;
+		}
+		m_sba[6] = 0;
+		m_swa[4] = (short)(getHeight() / m_iBlockSize / 2);
+		m_swa[5] = (short)(getWidth() / m_iBlockSize / 2);
+		m_swa[8] = (short)(m_swa[6] - m_swa[4]);
+		m_swa[9] = (short)(m_swa[7] - m_swa[5]);
+		while (true)
+		{
+			m_swa[6] = (short)(m_swa[4] + m_swa[8]);
+			if (m_swa[6] >= 0)
+			{
+				break;
+			}
+			m_swa[8] = (short)(m_swa[8] + 1);
+		}
+		while (true)
+		{
+			m_swa[7] = (short)(m_swa[5] + m_swa[9]);
+			if (m_swa[7] >= 0)
+			{
+				break;
+			}
+			m_swa[9] = (short)(m_swa[9] + 1);
+		}
+		while (true)
+		{
+			m_swa[6] = (short)(m_swa[4] + m_swa[8]);
+			if (m_swa[6] < 64)
+			{
+				break;
+			}
+			m_swa[8] = (short)(m_swa[8] - 1);
+		}
+		while (true)
+		{
+			m_swa[7] = (short)(m_swa[5] + m_swa[9]);
+			if (m_swa[7] < 64)
+			{
+				break;
+			}
+			m_swa[9] = (short)(m_swa[9] - 1);
+		}
+	}
+
+	/// <summary>
+	/// Next set direction after v, going round the circle. d must have at least one of bits 0..7
+	/// set, or the loop never ends.
+	/// </summary>
+	public int nextVector(int d, int v)
+	{
+		do
+		{
+			v++;
+			if (v == 8)
+			{
+				v = 0;
+			}
+		}
+		while ((1 << v & d) == 0);
+		var result = v;
+		return result;
+	}
+
+	public readonly TUGrph m_tug = new TUGrph();
+
+	public readonly TUWnd2 m_tuw = new TUWnd2();
+
+	public static int[] m_iaKA = new int[19];
+
+	public static sbyte[] m_sbaKey = new sbyte[19];
+
+	public DJFont m_fontM;
+
+	public DJFont m_fontS;
+
+	public DJFont m_fontT;
+
+	public int RND_type;
+
+	public int RND_count;
+
+	public int m_iState;
+
+	public int m_iWndTitleBG;
+
+	public int m_iWndTitleMenu;
+
+	public int m_iWndTitleSonotaA;
+
+	public int m_iWndTitleSonotaB;
+
+	public int m_iWndTitleLogin;
+
+	public int m_iWndCmd;
+
+	public int m_iWndCRail;
+
+	public int m_iWndCTrain;
+
+	public int m_iWndCStation;
+
+	public int m_iWndCTochi;
+
+	public int m_iWndCFunc;
+
+	public int m_iWndDate;
+
+	public int m_iWndFund;
+
+	public int m_iWndTime;
+
+	public int m_iWndMsg;
+
+	public int m_iWndCoordinate;
+
+	public int m_iWndPointCmd;
+
+	public int m_iWndStationCmd;
+
+	public int m_iWndStationState;
+
+	public int m_iWndTrainCmd;
+
+	public int m_iWndTrainState;
+
+	public int m_iWndDia;
+
+	public int m_iWndDiaTime;
+
+	public int m_iWndTrainList;
+
+	public int m_iWndRank;
+
+	public int m_iWndYesNo;
+
+	public int m_iWndBuyTrain;
+
+	public int m_iWndEntryMain;
+
+	public int m_iWndEntryCmd;
+
+	public int m_iWndRankResultMain;
+
+	public int m_iWndRankResultCmd;
+
+	public int m_iMsgWait;
+
+	public int m_bRepaint;
+
+	public int m_bPaint;
+
+	public int m_bSend;
+
+	public int m_bLogin;
+
+	public static int m_b2IME;
+
+	public readonly static J_String m_sIME = new J_String();
+
+	public J_String m_sNickName;
+
+	public int m_iArrow;
+
+	public int m_bCmd;
+
+	public int m_bCRail;
+
+	public int m_bCStation;
+
+	public int m_bCTrain;
+
+	public int m_bCTochi;
+
+	public int m_bCFunc;
+
+	public int m_iCmdNow;
+
+	public int m_iCursor;
+
+	public int m_iYesNoPos;
+
+	public int m_iYesNoY;
+
+	public int m_iSubCmdPos;
+
+	public long m_sqwCost;
+
+	public int m_iFY;
+
+	public int m_iFX;
+
+	public int m_iFT;
+
+	public int m_iSY;
+
+	public int m_iDia;
+
+	public int m_bPointDia;
+
+	public int m_bPointCmd;
+
+	public int m_bStationDia;
+
+	public int m_bStationCmd;
+
+	public int m_bTrainCmd;
+
+	public int m_bBuyTrain;
+
+	public int m_bYesNo;
+
+	public int m_iDiaPos;
+
+	public int m_iDiaPF;
+
+	public int m_iDiaPS;
+
+	public int m_iTrainNo;
+
+	public int m_bTrainLock;
+
+	public int m_iTrainC;
+
+	public int m_iTrainS;
+
+	public int m_bTrain;
+
+	public uint m_dwCount;
+
+	public int m_iBeforeHour;
+
+	public int m_iBeforeMonth;
+
+	public int m_iBuyTrain;
+
+	public int m_iBuyTrainClr;
+
+	public int m_iPYB;
+
+	public int m_iPXB;
+
+	public Transform m_trans;
+
+	public Primitive m_prCursorW;
+
+	public Primitive m_prCursorP;
+
+	public Primitive m_prSea;
+
+	public Primitive m_prPlatform;
+
+	public Primitive m_prTrain;
+
+	public Primitive[] m_praGround;
+
+	public Primitive[] m_praBuilding;
+
+	public int m_iBlockSize;
+
+	public int m_iDiaSize;
+
+	public sbyte[] m_sba;
+
+	public short[] m_swa;
+
+	public long[] m_la;
+
+	public sbyte[] m_sbaMapTyp;
+
+	public sbyte[] m_sbaMapPrm;
+
+	public sbyte[] m_sbaMapPr2;
+
+	public sbyte[] m_sbaMapVal;
+
+	public sbyte[] PointDD;
+
+	public sbyte[] PointY;
+
+	public sbyte[] PointX;
+
+	public short[] RndMap;
+
+	public sbyte[] StationDD;
+
+	public sbyte[] StationY;
+
+	public sbyte[] StationX;
+
+	public int[] StationPDH;
+
+	public int[] StationPDO;
+
+	public int[] StationPLM;
+
+	public int[] StationPTM;
+
+	public sbyte[] TrainY;
+
+	public sbyte[] TrainX;
+
+	public sbyte[] TrainV;
+
+	public int[] TrainC;
+
+	public sbyte[] TrainaSS;
+
+	public short[] TrainaPaH;
+
+	public short[] TrainaPaO;
+
+	public int[] TrainSP;
+
+	public sbyte[] TrainTyp;
+
+	public int[] TrainClr;
+
+	public int[] BuyTrainClr;
+
+	public sbyte[] LoginID;
+
+	public sbyte[] LoginPass;
+
+	public sbyte m_bPutTNo;
+}
