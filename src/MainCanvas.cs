@@ -930,7 +930,7 @@ internal partial class MainCanvas : Canvas
 			{
 				if (m_swa[9] + m_swa[5] + 1 < 64)
 				{
-					if ((m_swa[5] + 2) * m_iBlockSize >= getHeight())
+					if ((m_swa[5] + 2) * m_iBlockSize >= getWidth())
 					{
 						m_swa[9] = (short)(m_swa[9] + 1);
 					}
