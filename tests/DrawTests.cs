@@ -1,0 +1,85 @@
+using Xunit;
+
+public class DrawTests
+{
+	readonly MainCanvas c = new MainCanvas();
+
+	public DrawTests()
+	{
+		var d = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+		System.IO.Directory.CreateDirectory(d);
+		System.IO.Directory.SetCurrentDirectory(d);
+		// initFont makes the fonts only when the static DJFont.m_iScr changes, so a second canvas
+		// would have none: give this one its font, and leave m_iScr as found for the next canvas.
+		DJFont.m_iScr = 480;
+		c.m_fontM = DJFont.getFont(3);
+		c.init();
+		DJFont.m_iScr = 0;
+		c.startGame(0);
+	}
+
+	int pixel(int x, int y)
+	{
+		return c.getGraphics().m_bmp.GetPixel(x, y).ToArgb() & 16777215;
+	}
+
+	[Fact]
+	public void monthChangeMovesPassengersToLastMonth()
+	{
+		c.StationPTM[0] = 5;
+		c.m_la[0] += 30 * 86400000L;
+		c.putDT();
+		Assert.Equal(5, c.StationPLM[0]);
+		Assert.Equal(0, c.StationPTM[0]);
+	}
+
+	[Fact]
+	public void putMapDrawsLandRailAndTrain()
+	{
+		// The view starts at map row and column -1, so map cell (y, x) is screen cell (y + 1, x + 1).
+		c.m_sbaMapTyp[2 * 64 + 2] = 4;
+		c.m_sbaMapPrm[2 * 64 + 2] = 68;
+		c.m_sbaMapTyp[2 * 64 + 4] = 4;
+		c.m_sbaMapPrm[2 * 64 + 4] = 68;
+		c.m_sbaMapTyp[5 * 64 + 5] = 3;
+		c.TrainY[0] = 2;
+		c.TrainX[0] = 4;
+		c.TrainClr[0] = 16711935;
+		c.putMap(c.getGraphics());
+		var bs = c.m_iBlockSize;
+		var h = c.getHeight();
+		Assert.Equal(16777215, pixel(3 * bs + bs / 2 + 2, h - 3 * bs - bs / 2));
+		Assert.Equal(16711935, pixel(5 * bs + bs / 2, h - 3 * bs - bs / 2));
+		Assert.Equal(MainCanvas.m_iaMapClr[4], pixel(6 * bs + 1, h - 6 * bs - 2));
+		Assert.Equal(MainCanvas.m_iaMapClr[0], pixel(1, h - 2));
+	}
+
+	int yesFC()
+	{
+		return c.m_tuw.m_t.m_iaFC[c.m_tuw.getText(c.m_iWndYesNo, 0)];
+	}
+
+	[Fact]
+	public void drawRankLimitIsZeroWithFewerThanTen()
+	{
+		GameServer.entry(new J_String("a"), 500);
+		c.drawRank();
+		Assert.Equal(0, c.m_la[4]);
+		Assert.NotEqual(16777215, yesFC());
+	}
+
+	[Fact]
+	public void drawRankLimitIsTenthTotal()
+	{
+		for (var i = 1; i <= 11; i++)
+		{
+			GameServer.entry(new J_String("p" + i), i * 100000);
+		}
+		c.drawRank();
+		Assert.Equal(200000, c.m_la[4]);
+		Assert.Equal(16777215, yesFC());
+		c.m_la[3] = 100001;
+		c.drawRank();
+		Assert.NotEqual(16777215, yesFC());
+	}
+}
