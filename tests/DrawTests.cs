@@ -2,19 +2,14 @@ using Xunit;
 
 public class DrawTests
 {
-	readonly MainCanvas c = new MainCanvas();
+	readonly MainCanvas c = RunTests.newCanvas();
 
 	public DrawTests()
 	{
 		var d = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
 		System.IO.Directory.CreateDirectory(d);
 		System.IO.Directory.SetCurrentDirectory(d);
-		// initFont makes the fonts only when the static DJFont.m_iScr changes, so a second canvas
-		// would have none: give this one its font, and leave m_iScr as found for the next canvas.
-		DJFont.m_iScr = 480;
-		c.m_fontM = DJFont.getFont(3);
 		c.init();
-		DJFont.m_iScr = 0;
 		c.startGame(0);
 	}
 

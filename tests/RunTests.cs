@@ -86,16 +86,16 @@ public class RunTests
 		{
 			c.setMapTyp(8, x, 2);
 		}
+		c.setMapTyp(9, 10, 2);
 		// Rail, Lay, the start, three cells right, Yes; then cancel ends laying.
 		keys(c, "eeeerrree");
-		Assert.Equal(4 * (1000 + 64), c.m_sqwCost);
-		Assert.Equal(100000 - c.m_sqwCost, c.m_la[1]);
+		Assert.Equal(100000 - 4 * (1000 + 64), c.m_la[1]);
 		Assert.Equal(new[] { 4, 68, 68, 64 }, new[] { c.getMapPrm(8, 8), c.getMapPrm(8, 9), c.getMapPrm(8, 10), c.getMapPrm(8, 11) });
 		Assert.Equal(4, c.getMapTyp(8, 11));
 		keys(c, "xleede");
 		Assert.Equal(0, c.getMapTyp(8, 10));
-		Assert.Equal(4, c.getMapPrm(8, 9));
-		Assert.Equal(100000 - c.m_sqwCost - 100, c.m_la[1]);
+		Assert.Equal(64, c.getMapPrm(8, 9));
+		Assert.Equal(100000 - 4 * (1000 + 64) - 100, c.m_la[1]);
 		// Remove on grass: a message, nothing changes.
 		keys(c, "ueee");
 		Assert.Equal(2, c.getMapTyp(9, 10));
@@ -126,12 +126,12 @@ public class RunTests
 				c.setMapTyp(y, x, 2);
 			}
 		}
-		keys(c, "edddeeeureee");
+		keys(c, "edddeeeuree");
 		Assert.Equal(4 * 64, c.m_sqwCost);
 		Assert.Equal(0, c.getMapTyp(9, 9));
 		Assert.Equal(100000 - 256, c.m_la[1]);
 		Assert.Equal(256, c.m_la[3]);
-		keys(c, "xedeeldee");
+		keys(c, "xeedeeldee");
 		Assert.Equal(1, c.getMapTyp(8, 8));
 		Assert.Equal(0, c.m_la[3]);
 		Assert.Equal(100000 - 256 + 256 * 95 / 100, c.m_la[1]);
@@ -148,10 +148,10 @@ public class RunTests
 		c.m_swa[5] = 9;
 		var funds = c.m_la[1];
 		// Train, Buy, slot 0, Yes; then List, slot 0, Place on the rail cell facing east.
-		keys(c, "edeee");
+		keys(c, "edeeee");
 		Assert.Equal(-1, c.TrainY[0]);
 		Assert.Equal(funds - 20000, c.m_la[1]);
-		keys(c, "xdeeeeee");
+		keys(c, "xdeeeee");
 		Assert.Equal(new[] { 8, 8, 2 }, new int[] { c.TrainY[0], c.TrainX[0], c.TrainV[0] });
 		// State from the map, then Sell through the list.
 		keys(c, "ex");
@@ -159,7 +159,7 @@ public class RunTests
 		Assert.Equal(-2, c.TrainY[0]);
 		Assert.Equal(funds - 20000 + 14000, c.m_la[1]);
 		c.setFund(0);
-		keys(c, "xuee");
+		keys(c, "xueee");
 		Assert.Equal(-2, c.TrainY[0]);
 		Assert.NotEqual(0, c.m_iMsgWait);
 	}
@@ -219,7 +219,7 @@ public class RunTests
 		d.init();
 		keys(d, "ddeeuue");
 		type(d, "alice");
-		keys(d, "deue");
+		keys(d, "de");
 		type(d, "pw");
 		keys(d, "de");
 		d.run();

@@ -12,16 +12,10 @@ public class SimTests
 		System.IO.Directory.SetCurrentDirectory(d);
 	}
 
-	/// <summary>
-	/// A canvas after init. initFont makes fonts only when DJFont.m_iScr changes, so it is cleared
-	/// before (a canvas made earlier in this process) and after (one made later).
-	/// </summary>
 	static MainCanvas canvas()
 	{
-		DJFont.m_iScr = 0;
-		var c = new MainCanvas();
+		var c = RunTests.newCanvas();
 		c.init();
-		DJFont.m_iScr = 0;
 		return c;
 	}
 
