@@ -41,9 +41,9 @@ internal partial class MainCanvas
 		var c = 3355494;
 		m_iWndTitleBG = m_tuw.add(0, 0, hh, w, 2121760);
 		m_tuw.addText(m_iWndTitleBG, hh / 4, w / 4, 16777215, new J_String("Railway"));
-		m_iWndTitleMenu = addWnd(hh / 2, w / 4, w / 2, c, "New game", "Continue", "Others");
-		m_iWndTitleSonotaA = addWnd(hh / 2, w / 4, w / 2, c, "Login", "Back");
-		m_iWndTitleSonotaB = addWnd(hh / 2, w / 4, w / 2, c, "Load from server", "Back");
+		m_iWndTitleMenu = addWnd(hh / 2, w / 4, w / 2 + h, c, "New game", "Continue", "Others");
+		m_iWndTitleSonotaA = addWnd(hh / 2, w / 4, w / 2 + h, c, "Login", "Back");
+		m_iWndTitleSonotaB = addWnd(hh / 2, w / 4, w / 2 + h, c, "Load from server", "Back");
 		// Rows 0 ID and 1 Password are highlighted by checkYesNoKey; 4 and 5 hold the values.
 		m_iWndTitleLogin = m_tuw.add(h, w / 8, h * 6, w * 3 / 4, c);
 		m_tuw.addText(m_iWndTitleLogin, h, h / 4, 16777215, c, new J_String("ID"));
@@ -78,9 +78,12 @@ internal partial class MainCanvas
 		m_iWndStationCmd = addWnd(h + m_iDiaSize * 14, 0, h * 3, c, "Pass", "1 min", "2 min", "3 min", "4 min", "5 min");
 		m_iWndStationState = addWnd(h + m_iDiaSize * 14, h * 3, w - h * 3, c, "", "", "", "");
 		m_iWndRank = addWnd(hh / 2 - h * 5 / 2, 0, w, c, "Result", "", "", "", "");
-		m_iWndEntryMain = addWnd(h, 0, w, c, "Ranking entry", "", "");
+		// The entry and the ranking result cover the screen.
+		m_iWndEntryMain = addWnd(0, 0, w, c, "Ranking entry", "", "");
+		m_tuw.m_iaW[m_iWndEntryMain] = hh;
 		m_iWndEntryCmd = addWnd(h * 5, w / 4, w / 2, c, "Name", "Send", "Cancel");
 		m_iWndRankResultMain = addWnd(0, 0, w, c, "Ranking", "", "", "", "", "", "", "", "", "", "", "");
+		m_tuw.m_iaW[m_iWndRankResultMain] = hh;
 		m_iWndRankResultCmd = addWnd(hh - h, w / 4, w / 2, c, "OK");
 		// 3D objects: the renderer is a stand-in, so they are blank with the arrays that are written.
 		m_tug.m_g3 = new Graphics3D();

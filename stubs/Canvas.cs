@@ -149,6 +149,7 @@ namespace CoreJava
 				}
 			}
 			d.Dispose();
+			m_wnd.Focus();
 			m_iKeys = 0;
 		}
 	}

@@ -100,6 +100,24 @@ public class SimTests
 	}
 
 	[Fact]
+	public void stationSetToPassIsPassed()
+	{
+		var c = newGame(9, 8, 11, 20);
+		rail(c, 10, 10, 10, 20);
+		cursor(c, 11, 12);
+		var st = c.constructStation();
+		for (var i = 0; i < 48; i++)
+		{
+			c.StationDD[st * 48 + i] = 0;
+		}
+		place(c, 10, 10, 2);
+		run(c, 384000);
+		Assert.Equal(12, c.TrainX[0]);
+		Assert.Equal(0, c.TrainSP[0]);
+		Assert.Equal(0, c.getTrainP(0));
+	}
+
+	[Fact]
 	public void junctionFollowsPointBit()
 	{
 		var c = newGame(19, 9, 24, 21);
