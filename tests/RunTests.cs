@@ -61,6 +61,16 @@ public class RunTests
 	}
 
 	[Fact]
+	public void getDirectionGivesEightDirections()
+	{
+		var c = newCanvas();
+		for (var i = 0; i < 8; i++)
+		{
+			Assert.Equal(i, c.getDirection(10 + c.getVY(i) * 5, 10 + c.getVX(i) * 5, 10, 10));
+		}
+	}
+
+	[Fact]
 	public void titleStartsNewGameAndContinueNeedsSave()
 	{
 		var c = newCanvas();
