@@ -3,9 +3,6 @@ namespace CoreJava
 {
 	class Graphics3D
 	{
-		// objects rendered since the last flush
-		public int m_iCount;
-
 		public void setParallelView(int w, int h)
 		{
 		}
@@ -20,12 +17,10 @@ namespace CoreJava
 
 		public void renderObject3D(Primitive p, Transform t)
 		{
-			m_iCount++;
 		}
 
 		public void flushBuffer()
 		{
-			m_iCount = 0;
 		}
 	}
 
