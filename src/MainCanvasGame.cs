@@ -211,7 +211,10 @@ internal partial class MainCanvas
 				setSubMenu(r, 1);
 				m_tuw.startCmd(getSubWnd(r));
 			}
-			m_bRepaint = 1;
+			if (r != 0)
+			{
+				m_bRepaint = 1;
+			}
 			return;
 		}
 		r = checkWndKey(getSubWnd(row));
@@ -224,7 +227,10 @@ internal partial class MainCanvas
 		{
 			doCommand(row * 10 + r);
 		}
-		m_bRepaint = 1;
+		if (r != 0)
+		{
+			m_bRepaint = 1;
+		}
 	}
 
 	public int getSubWnd(int row)

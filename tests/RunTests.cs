@@ -282,4 +282,19 @@ public class RunTests
 		Assert.True((c.m_swa[5] + 2) * c.m_iBlockSize >= 480);
 		Assert.True(c.m_swa[9] > -1);
 	}
+
+	[Fact]
+	public void mapRedrawnUnderCommandMenu()
+	{
+		var c = newGame();
+		var h = c.m_fontM.getHeight();
+		var x = c.getWidth() - h;
+		var bmp = c.getGraphics().m_bmp;
+		var map = bmp.GetPixel(x, h * 8);
+		// Command menu, Train, List; the list closes, then the Train submenu.
+		keys(c, "ededexx");
+		Assert.Equal(1, c.m_bCmd);
+		c.run();
+		Assert.Equal(map, bmp.GetPixel(x, h * 8));
+	}
 }
