@@ -3039,7 +3039,8 @@ internal partial class MainCanvas : Canvas
 		var num3 = 0;
 		for (var j = 1; j < 16; j++)
 		{
-			for (var num11 = -j; num11 <= j; num11++)
+			int num11;
+			for (num11 = -j; num11 <= j; num11++)
 			{
 				var num12 = abs(num11) - j;
 				var num13 = takeTrain_main(num6 + num11, num7 + num12, j, sms, 0);
@@ -3070,6 +3071,11 @@ internal partial class MainCanvas : Canvas
 				{
 					break;
 				}
+			}
+			// The ring was left at the limit: no further ring boards.
+			if (num11 <= j)
+			{
+				break;
 			}
 		}
 		TrainaPaH[i] = (short)(num3 >> 4);

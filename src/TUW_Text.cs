@@ -1,6 +1,6 @@
 /// <summary>
 /// Pool of up to 1024 text entries stored as parallel arrays indexed by slot; a slot is free while
-/// its foreground colour is -1.
+/// it holds no string.
 /// </summary>
 class TUW_Text
 {
@@ -31,7 +31,7 @@ class TUW_Text
     int i;
     // Finds the first free slot; returns -1 when all 1024 are taken, so callers must check before
     // indexing.
-    for (i = 0; i < 1024 && m_iaFC[i] != -1; i += 1);
+    for (i = 0; i < 1024 && m_sa[i] != null; i += 1);
     int re;
     if (i == 1024)
     {
@@ -85,8 +85,7 @@ class TUW_Text
   }
   public void swapColor(int n)
   {
-    // Swapping twice restores the colours; a background of -1 becomes the foreground, which also
-    // marks the slot as free.
+    // Swapping twice restores the colours; a background of -1 becomes the foreground.
     int i = m_iaFC[n];
     m_iaFC[n] = m_iaBC[n];
     m_iaBC[n] = i;

@@ -90,8 +90,8 @@ class TUWnd
   public int getTextCount(int n)
   {
     int i;
-    // Stops at the first -1, so a window holding all 256 lines reads past its block.
-    for (i = 0; getText(n, i) != -1; i += 1);
+    // Stops at the first -1 or at the end of the window's 256 lines.
+    for (i = 0; i < 256 && getText(n, i) != -1; i += 1);
     int re = i;
     return re;
   }

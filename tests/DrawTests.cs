@@ -19,6 +19,17 @@ public class DrawTests
 	}
 
 	[Fact]
+	public void highlightedTextWithNoBackgroundKeepsItsSlot()
+	{
+		var w = new TUWnd2();
+		var n = w.add(0, 0, 32, 64);
+		w.addText(n, 0, 0, 16777215, new J_String("A"));
+		w.startCmd(n);
+		w.addText(n, 16, 0, 16777215, new J_String("B"));
+		Assert.NotEqual(w.getText(n, 0), w.getText(n, 1));
+	}
+
+	[Fact]
 	public void monthChangeMovesPassengersToLastMonth()
 	{
 		c.StationPTM[0] = 5;

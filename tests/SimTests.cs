@@ -100,6 +100,23 @@ public class SimTests
 	}
 
 	[Fact]
+	public void boardingStopsAtTheLimitForAllRings()
+	{
+		var c = newGame(9, 8, 13, 32);
+		rail(c, 10, 10, 10, 30);
+		cursor(c, 11, 12);
+		c.constructStation();
+		// Homes level 6 in rings 1 and 2: ring 1 alone reaches 250 passengers.
+		c.setMapTyp(12, 12, 12);
+		c.setMapTyp(9, 12, 12);
+		place(c, 10, 12, 2);
+		var p = c.getMapPrm(9, 12);
+		c.takeTrain(0, 60000);
+		Assert.True(c.getTrainP(0) >= 250);
+		Assert.Equal(p, c.getMapPrm(9, 12));
+	}
+
+	[Fact]
 	public void stationSetToPassIsPassed()
 	{
 		var c = newGame(9, 8, 11, 20);
