@@ -11,7 +11,7 @@ class TUWnd2 : TUWnd
     // line wraps to 0.
     swapTextColor(n);
     m_ia2Pos[n] += 1;
-    if (m_ia2Pos[n] == 256 || getText(n, m_ia2Pos[n]) == -1)
+    if (m_ia2Pos[n] == getTextCount(n))
     {
       m_ia2Pos[n] = 0;
     }
