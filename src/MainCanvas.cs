@@ -2302,7 +2302,7 @@ internal partial class MainCanvas : Canvas
 					break;
 				case 2:
 					m_tuw.put(m_iWndTitleBG);
-					m_tuw.ll(m_iWndTitleLogin, 4, new J_String(LoginID));
+					m_tuw.setString(m_iWndTitleLogin, 4, new J_String(LoginID));
 					toAsterString(ref b, LoginPass);
 					m_tuw.setString(m_iWndTitleLogin, 5, b);
 					m_tuw.put(m_iWndTitleLogin);

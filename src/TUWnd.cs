@@ -32,8 +32,7 @@ class TUWnd
   }
   public int add(int y, int x, int w, int v)
   {
-    int r = add(y, x, w, v, -1);
-    return r;
+    return add(y, x, w, v, -1);
   }
   public int add(int y, int x, int w, int v, int c)
   {
@@ -84,16 +83,14 @@ class TUWnd
   }
   public int getText(int n, int i)
   {
-    int re = m_iaT[n * 256 + i];
-    return re;
+    return m_iaT[n * 256 + i];
   }
   public int getTextCount(int n)
   {
     int i;
     // Stops at the first -1 or at the end of the window's 256 lines.
     for (i = 0; i < 256 && getText(n, i) != -1; i += 1);
-    int re = i;
-    return re;
+    return i;
   }
   public void put(int n)
   {
@@ -110,7 +107,7 @@ class TUWnd
       {
         break;
       }
-      m_t.put(getText(n, i), m_iaY[n], m_iaX[n]);
+      m_t.put(j, m_iaY[n], m_iaX[n]);
     }
   }
   public void setY(int n, int y)
@@ -122,10 +119,6 @@ class TUWnd
     m_t.m_sa[getText(n, i)] = new J_String(cp);
   }
   public void setString(int n, int i, J_String s)
-  {
-    m_t.m_sa[getText(n, i)] = s;
-  }
-  public void ll(int n, int i, J_String s)
   {
     m_t.m_sa[getText(n, i)] = s;
   }

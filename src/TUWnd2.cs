@@ -20,9 +20,7 @@ class TUWnd2 : TUWnd
   public void cmdUp(int n)
   {
     swapTextColor(n);
-    int i = m_ia2Pos[n];
-    m_ia2Pos[n] -= 1;
-    if (i == 0)
+    if (m_ia2Pos[n]-- == 0)
     {
       // Moving up from 0 wraps to the last line.
       m_ia2Pos[n] = getTextCount(n) - 1;
