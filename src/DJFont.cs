@@ -20,8 +20,7 @@ class DJFont
 	// Main is m_iScr / 16, e.g. 30 pixels on a 480 screen.
 	public static DJFont getFont(int n)
 	{
-		var f = new DJFont(m_iScr * (n + 3) / 96);
-		return f;
+		return new DJFont(m_iScr * (n + 3) / 96);
 	}
 	public int getHeight()
 	{

@@ -123,14 +123,12 @@ internal partial class MainCanvas : Canvas
 			RND_type = 1;
 		}
 		// Example: RND_type 1 and RND_count 1 give 1561650089 % n; the next call divides by 2.
-		var result = (1561650090 - RND_type) / RND_count++ % n;
-		return result;
+		return (1561650090 - RND_type) / RND_count++ % n;
 	}
 
 	public int abs(int n)
 	{
-		var result = (n > 0) ? n : (-n);
-		return result;
+		return (n > 0) ? n : -n;
 	}
 
 	/// <summary>
@@ -196,14 +194,12 @@ internal partial class MainCanvas : Canvas
 
 	public int getKeta(int n)
 	{
-		var keta = getKeta((long)n);
-		return keta;
+		return getKeta((long)n);
 	}
 
 	public int getSign(int n)
 	{
-		var result = (n <= 0) ? ((n < 0) ? (-1) : 0) : 1;
-		return result;
+		return (n <= 0) ? ((n < 0) ? -1 : 0) : 1;
 	}
 
 	/// <summary>
@@ -244,8 +240,7 @@ internal partial class MainCanvas : Canvas
 		{
 			num++;
 		}
-		var result = num;
-		return result;
+		return num;
 	}
 
 	/// <summary>
@@ -308,8 +303,7 @@ internal partial class MainCanvas : Canvas
 			}
 			num *= 2;
 		}
-		var result = num;
-		return result;
+		return num;
 	}
 
 	/// <summary>
@@ -365,8 +359,7 @@ internal partial class MainCanvas : Canvas
 
 	public void setSByteA(sbyte[] a, J_String s)
 	{
-		sbyte[] bytes = null;
-		bytes = s.getBytes();
+		var bytes = s.getBytes();
 		for (int i = 0; i < a.Length; i++)
 		{
 			if (i < bytes.Length)
@@ -385,14 +378,12 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public sbyte[] toASBFromABit(sbyte[] asb, int i, int n)
 	{
-		sbyte[] array = null;
-		array = new sbyte[n * 8];
+		var array = new sbyte[n * 8];
 		for (int j = 0; j < n; j++)
 		{
 			toASBFromBit(array, j * 8, asb[j + i]);
 		}
-		sbyte[] result = array;
-		return result;
+		return array;
 	}
 
 	public void toASBFromBit(sbyte[] asb, int i, int bt)
@@ -406,14 +397,12 @@ internal partial class MainCanvas : Canvas
 	public int toBitFromByte(int bt, int i)
 	{
 		var num = 1 << i;
-		var result = (bt & num) / num;
-		return result;
+		return (bt & num) / num;
 	}
 
 	public int toBitFromASB(sbyte[] asb, int n)
 	{
-		var result = toBitFromSBYTE(asb[n / 8], n % 8);
-		return result;
+		return toBitFromSBYTE(asb[n / 8], n % 8);
 	}
 
 	/// <summary>
@@ -422,8 +411,7 @@ internal partial class MainCanvas : Canvas
 	public int toBitFromSBYTE(sbyte sb, int n)
 	{
 		n = 1 << n;
-		var result = (toUnsigned(sb) & n) / n;
-		return result;
+		return (toUnsigned(sb) & n) / n;
 	}
 
 	/// <summary>
@@ -436,14 +424,12 @@ internal partial class MainCanvas : Canvas
 		{
 			sb = (sbyte)(sb + 256);
 		}
-		var result = (int)sb;
-		return result;
+		return (int)sb;
 	}
 
 	public J_String toString(sbyte[] a)
 	{
-		var result = new J_String(a, 0, m_strlen(a));
-		return result;
+		return new J_String(a, 0, m_strlen(a));
 	}
 
 	/// <summary>
@@ -630,13 +616,11 @@ internal partial class MainCanvas : Canvas
 				}
 				if (num == 0)
 				{
-					var result = p - num;
-					return result;
+					return p - num;
 				}
 			}
 		}
-		var result2 = p - num;
-		return result2;
+		return p - num;
 	}
 
 	/// <summary>
@@ -710,8 +694,7 @@ internal partial class MainCanvas : Canvas
 				num = num2;
 			}
 		}
-		var result = num;
-		return result;
+		return num;
 	}
 
 	/// <summary>
@@ -1171,8 +1154,7 @@ internal partial class MainCanvas : Canvas
 			}
 			m_bRepaint = 1;
 		}
-		var result = checkWndKey(iWnd);
-		return result;
+		return checkWndKey(iWnd);
 	}
 
 	/// <summary>
@@ -1700,8 +1682,7 @@ internal partial class MainCanvas : Canvas
 	{
 		var num = StationY[a] - StationY[b];
 		var num2 = StationX[a] - StationX[b];
-		var result = Math.sqrt(num * num + num2 * num2);
-		return result;
+		return Math.sqrt(num * num + num2 * num2);
 	}
 
 	public void drawArrow()
@@ -1796,20 +1777,17 @@ internal partial class MainCanvas : Canvas
 
 	public int getClrR(int c)
 	{
-		var byteFromInt = getByteFromInt(c, 2);
-		return byteFromInt;
+		return getByteFromInt(c, 2);
 	}
 
 	public int getClrG(int c)
 	{
-		var byteFromInt = getByteFromInt(c, 1);
-		return byteFromInt;
+		return getByteFromInt(c, 1);
 	}
 
 	public int getClrB(int c)
 	{
-		var byteFromInt = getByteFromInt(c, 0);
-		return byteFromInt;
+		return getByteFromInt(c, 0);
 	}
 
 	/// <summary>
@@ -1838,8 +1816,7 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int getDiaTime(int ms)
 	{
-		var result = (int)((m_la[0] + ms) / 1000L / 60L / 30L % 48L);
-		return result;
+		return (int)((m_la[0] + ms) / 1000L / 60L / 30L % 48L);
 	}
 
 	/// <summary>
@@ -1889,26 +1866,22 @@ internal partial class MainCanvas : Canvas
 
 	public int getHour(int ams)
 	{
-		var result = (int)((m_la[0] + ams) / 1000L / 60L / 60L);
-		return result;
+		return (int)((m_la[0] + ams) / 1000L / 60L / 60L);
 	}
 
 	public int getHour()
 	{
-		var hour = getHour(0);
-		return hour;
+		return getHour(0);
 	}
 
 	public int getLandValue(int y, int x)
 	{
-		var result = getLandValue(getMapVal(y, x));
-		return result;
+		return getLandValue(getMapVal(y, x));
 	}
 
 	public int getLandValue(int v)
 	{
-		var result = pow_2_8(v) / 4;
-		return result;
+		return pow_2_8(v) / 4;
 	}
 
 	public int getTrainP(int n)
@@ -1919,8 +1892,7 @@ internal partial class MainCanvas : Canvas
 			num += TrainaPaH[n * 16 + i];
 			num += TrainaPaO[n * 16 + i];
 		}
-		var result = num;
-		return result;
+		return num;
 	}
 
 	/// <summary>
@@ -1975,14 +1947,12 @@ internal partial class MainCanvas : Canvas
 		{
 			num = 8 - num;
 		}
-		var result = num;
-		return result;
+		return num;
 	}
 
 	public int getVectorDiffFromD(int a, int b)
 	{
-		var vectorDiff = getVectorDiff(getVector(a), getVector(b));
-		return vectorDiff;
+		return getVectorDiff(getVector(a), getVector(b));
 	}
 
 	public int getMapPrm(int y, int x)
@@ -2264,10 +2234,9 @@ internal partial class MainCanvas : Canvas
 
 	public void getTimeString(ref J_String a, long t)
 	{
-		Calendar @object = null;
-		@object = Calendar.getInstance();
-		@object.setTimeInMillis(t);
-		getTimeString_main(ref a, @object);
+		var c = Calendar.getInstance();
+		c.setTimeInMillis(t);
+		getTimeString_main(ref a, c);
 	}
 
 	public void getTimeString_main(ref J_String a, Calendar c)
@@ -2539,16 +2508,7 @@ internal partial class MainCanvas : Canvas
 
 	public unsafe void putMap3D()
 	{
-		Graphics3D graphics3D = null;
-		Light light = null;
-		Light light2 = null;
-		Transform transform3 = null;
-		Transform transform4 = null;
-		Transform transform5 = null;
-		Vector3D vector3D = null;
-		Vector3D vector3D2 = null;
-		Vector3D vector3D3 = null;
-		graphics3D = m_tug.m_g3;
+		var graphics3D = m_tug.m_g3;
 		Module1.wglMakeCurrent(m_gl.m_hDC, Module1.g_hRC);
 		Module1.glClear(16640u);
 		Module1.glLoadIdentity();
@@ -2565,12 +2525,12 @@ internal partial class MainCanvas : Canvas
 			num2 = m_swa[1] * 32;
 		}
 		graphics3D.setParallelView(num, num2);
-		vector3D = new Vector3D((float)(m_swa[3] - 1000), (float)(m_swa[2] - 1000), 900f);
-		vector3D2 = new Vector3D((float)m_swa[3], (float)m_swa[2], 0f);
-		vector3D3 = new Vector3D(0f, 0f, 1f);
-		m_trans.lookAt(vector3D, vector3D2, vector3D3);
+		var eye = new Vector3D(m_swa[3] - 1000, m_swa[2] - 1000, 900f);
+		var target = new Vector3D(m_swa[3], m_swa[2], 0f);
+		var up = new Vector3D(0f, 0f, 1f);
+		m_trans.lookAt(eye, target, up);
 		graphics3D.setTransform(m_trans);
-		light = new Light();
+		var light = new Light();
 		light.setMode(128);
 		light.setColor(16777215);
 		light.setIntensity(4f);
@@ -2582,7 +2542,7 @@ internal partial class MainCanvas : Canvas
 		var num4 = 32400000 - abs(num3);
 		if (num4 > 3600000)
 		{
-			light2 = new Light();
+			var light2 = new Light();
 			light2.setMode(129);
 			light2.setColor(16777215);
 			light2.setIntensity((float)(0.8199999928474426 - 3.24e+07 / (float)num4 / 11d));
@@ -2608,9 +2568,9 @@ internal partial class MainCanvas : Canvas
 				{
 					continue;
 				}
-				transform4 = new Transform();
-				transform4.translate(l * 16 + 8, k * 16 + 8, 0f);
-				graphics3D.renderObject3D(m_praBuilding[num6 - 6], transform4);
+				var transform = new Transform();
+				transform.translate(l * 16 + 8, k * 16 + 8, 0f);
+				graphics3D.renderObject3D(m_praBuilding[num6 - 6], transform);
 			}
 		}
 		for (var m = 0; m < 80; m++)
@@ -2619,9 +2579,9 @@ internal partial class MainCanvas : Canvas
 			{
 				continue;
 			}
-			transform5 = new Transform();
-			transform5.translate(StationX[m] * 16 + 8, StationY[m] * 16 + 8, 0f);
-			graphics3D.renderObject3D(m_prPlatform, transform5);
+			var transform = new Transform();
+			transform.translate(StationX[m] * 16 + 8, StationY[m] * 16 + 8, 0f);
+			graphics3D.renderObject3D(m_prPlatform, transform);
 		}
 		for (var n = 0; n < 40; n++)
 		{
@@ -2630,10 +2590,10 @@ internal partial class MainCanvas : Canvas
 				continue;
 			}
 			setPrimitiveTrainClr(TrainClr[n]);
-			transform3 = new Transform();
-			transform3.translate(TrainX[n] * 16 + 8, TrainY[n] * 16 + 8, 0f);
-			transform3.rotate(0f, 0f, 1f, -TrainV[n] * 45);
-			graphics3D.renderObject3D(m_prTrain, transform3);
+			var transform = new Transform();
+			transform.translate(TrainX[n] * 16 + 8, TrainY[n] * 16 + 8, 0f);
+			transform.rotate(0f, 0f, 1f, -TrainV[n] * 45);
+			graphics3D.renderObject3D(m_prTrain, transform);
 		}
 		if (m_bTrainLock == 0)
 		{
@@ -2711,16 +2671,12 @@ internal partial class MainCanvas : Canvas
 
 	public unsafe void putMsg(sbyte* s, int t)
 	{
-		J_String a = null;
-		a = new J_String(s);
-		J_String b = new J_String(a);
-		putMsg(b, t);
+		putMsg(new J_String(s), t);
 	}
 
 	public void putMsg(J_String s, int t)
 	{
-		var a = new J_String(s);
-		m_tuw.setString(m_iWndMsg, 0, a);
+		m_tuw.setString(m_iWndMsg, 0, new J_String(s));
 		m_iMsgWait = t;
 	}
 
@@ -3127,8 +3083,7 @@ internal partial class MainCanvas : Canvas
 
 	public int searchPointIndex()
 	{
-		var result = searchPointIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
-		return result;
+		return searchPointIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
 	}
 
 	public int searchStationIndex(int y, int x)
@@ -3147,8 +3102,7 @@ internal partial class MainCanvas : Canvas
 
 	public int searchStationIndex()
 	{
-		var result = searchStationIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
-		return result;
+		return searchStationIndex(m_swa[4] + m_swa[8], m_swa[5] + m_swa[9]);
 	}
 
 	/// <summary>
@@ -3351,8 +3305,7 @@ internal partial class MainCanvas : Canvas
 			}
 		}
 		while ((1 << v & d) == 0);
-		var result = v;
-		return result;
+		return v;
 	}
 
 	public readonly TUGrph m_tug = new TUGrph();
