@@ -424,7 +424,7 @@ internal partial class MainCanvas : Canvas
 		{
 			sb = (sbyte)(sb + 256);
 		}
-		return (int)sb;
+		return sb;
 	}
 
 	public J_String toString(sbyte[] a)
@@ -673,7 +673,7 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int advanceTrain_nextCount()
 	{
-		var num = 2147483647;
+		var num = int.MaxValue;
 		for (var i = 0; i < 40; i++)
 		{
 			if (TrainY[i] < 0)
@@ -1376,8 +1376,8 @@ internal partial class MainCanvas : Canvas
 		}
 		else
 		{
-			var num = (int)m_swa[6];
-			var num2 = (int)m_swa[7];
+			var num = m_swa[6];
+			var num2 = m_swa[7];
 			StationY[i] = (sbyte)num;
 			StationX[i] = (sbyte)num2;
 			for (int j = 0; j < 48; j++)
@@ -1601,7 +1601,7 @@ internal partial class MainCanvas : Canvas
 		}
 		for (var k = 0; k < 16; k++)
 		{
-			var num9 = RndMap[(int)m_swa[0]];
+			var num9 = RndMap[m_swa[0]];
 			if (m_sbaMapTyp[num9] == 5)
 			{
 				var num10 = m_sbaMapPrm[num9];
@@ -1720,7 +1720,7 @@ internal partial class MainCanvas : Canvas
 		int result;
 		if (num == -1)
 		{
-			result = 2147483647;
+			result = int.MaxValue;
 		}
 		else
 		{
@@ -1729,7 +1729,7 @@ internal partial class MainCanvas : Canvas
 				case 4:
 				case 5:
 				case 0:
-					result = 2147483647;
+					result = int.MaxValue;
 					break;
 				default:
 					if (num == 2 || num == 1)
@@ -2241,7 +2241,7 @@ internal partial class MainCanvas : Canvas
 
 	public void getTimeString_main(ref J_String a, Calendar c)
 	{
-		createTimeString(ref a, c.@get(1), c.@get(2));
+		createTimeString(ref a, c.get(1), c.get(2));
 	}
 
 	public void paint(Graphics g)
@@ -2545,7 +2545,7 @@ internal partial class MainCanvas : Canvas
 			var light2 = new Light();
 			light2.setMode(129);
 			light2.setColor(16777215);
-			light2.setIntensity((float)(0.8199999928474426 - 3.24e+07 / (float)num4 / 11d));
+			light2.setIntensity((float)(0.82f - 3.24e+07 / (float)num4 / 11d));
 			light2.setVector(new Vector3D((float)(-(float)num3 / 1000d / 60d / 60d), 2f, -3f));
 			graphics3D.addLight(light2, null);
 		}

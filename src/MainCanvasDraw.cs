@@ -23,7 +23,7 @@ internal partial class MainCanvas
 		m_tuw.setString(m_iWndTime, 0, new J_String((num / 60).ToString("00") + ":" + (num % 60).ToString("00")));
 		var c = Calendar.getInstance();
 		c.setTimeInMillis(m_la[0]);
-		var num2 = c.@get(1) * 12 + c.@get(2);
+		var num2 = c.get(1) * 12 + c.get(2);
 		if (m_iBeforeMonth != 0 && m_iBeforeMonth != num2)
 		{
 			for (var i = 0; i < 80; i++)
