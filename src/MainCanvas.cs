@@ -519,73 +519,73 @@ internal partial class MainCanvas : Canvas
 	{
 		for (var i = 0; i < 16; i++)
 		{
-			var num2 = n * 16 + i;
-			var num3 = TrainaPaH[num2];
-			var num = TrainaPaO[num2];
-			if (num3 + num == 0)
+			var slot = n * 16 + i;
+			var paH = TrainaPaH[slot];
+			var paO = TrainaPaO[slot];
+			if (paH + paO == 0)
 			{
 				break;
 			}
-			var a = TrainaSS[num2];
-			var num4 = distance(a, st);
+			var a = TrainaSS[slot];
+			var dist = distance(a, st);
 			// Passengers who boarded at this same station go back into the station's waiting
 			// counts, clamped at 0, and pay no fare.
 			if (st == a)
 			{
-				StationPDH[a] -= num3;
-				int num6;
+				StationPDH[a] -= paH;
+				int pdh;
 				if (0 > StationPDH[a])
 				{
-					num6 = 0;
+					pdh = 0;
 				}
 				else
 				{
-					num6 = StationPDH[a];
+					pdh = StationPDH[a];
 				}
-				StationPDH[a] = num6;
-				StationPDO[a] -= num;
-				int num9;
+				StationPDH[a] = pdh;
+				StationPDO[a] -= paO;
+				int pdo;
 				if (0 > StationPDO[a])
 				{
-					num9 = 0;
+					pdo = 0;
 				}
 				else
 				{
-					num9 = StationPDO[a];
+					pdo = StationPDO[a];
 				}
-				StationPDO[a] = num9;
+				StationPDO[a] = pdo;
 			}
 			else
 			{
 				// Trips shorter than 6 tiles keep their passengers on board.
-				if (num4 < 6)
+				if (dist < 6)
 				{
 					continue;
 				}
-				var num10 = trainGetOff_main(st, 0, num3);
-				var num11 = trainGetOff_main(st, 1, num);
-				TrainaPaH[num2] = (short)(TrainaPaH[num2] - num10);
-				TrainaPaO[num2] = (short)(TrainaPaO[num2] - num11);
-				StationPTM[a] += num10 + num11;
-				StationPTM[st] += num10 + num11;
-				StationPDH[a] += num10;
-				StationPDH[st] += num11;
-				StationPDO[a] += num11;
-				StationPDO[st] += num10;
+				var offH = trainGetOff_main(st, 0, paH);
+				var offO = trainGetOff_main(st, 1, paO);
+				TrainaPaH[slot] = (short)(TrainaPaH[slot] - offH);
+				TrainaPaO[slot] = (short)(TrainaPaO[slot] - offO);
+				StationPTM[a] += offH + offO;
+				StationPTM[st] += offH + offO;
+				StationPDH[a] += offH;
+				StationPDH[st] += offO;
+				StationPDO[a] += offO;
+				StationPDO[st] += offH;
 				// Fare is distance times passengers divided by 5. Example: 10 tiles with 15
 				// passengers earns 30.
-				addFund(num4 * (num10 + num11) / 5);
-				if (TrainaPaH[num2] + TrainaPaO[num2] > 0)
+				addFund(dist * (offH + offO) / 5);
+				if (TrainaPaH[slot] + TrainaPaO[slot] > 0)
 				{
 					continue;
 				}
 			}
 			for (var j = i; j < 15; j++)
 			{
-				var num12 = n * 16 + j;
-				TrainaSS[num12] = TrainaSS[num12 + 1];
-				TrainaPaO[num12] = TrainaPaO[num12 + 1];
-				TrainaPaH[num12] = TrainaPaH[num12 + 1];
+				var dst = n * 16 + j;
+				TrainaSS[dst] = TrainaSS[dst + 1];
+				TrainaPaO[dst] = TrainaPaO[dst + 1];
+				TrainaPaH[dst] = TrainaPaH[dst + 1];
 			}
 			TrainaPaO[n * 16 + 15] = 0;
 			TrainaPaH[n * 16 + 15] = 0;
@@ -599,28 +599,28 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int trainGetOff_main(int s, int t, int p)
 	{
-		var num = p;
-		var num4 = StationY[s];
-		var num5 = StationX[s];
+		var left = p;
+		var y = StationY[s];
+		var x = StationX[s];
 		for (var i = 1; i < 16; i++)
 		{
 			for (var j = -i; j <= i; j++)
 			{
-				// num6 is the x offset that puts (j, num6) on the ring |dy|+|dx| = i. The mirrored
-				// tile is skipped when num6 is 0, so no tile is counted twice.
-				var num6 = abs(j) - i;
-				num -= trainGetOff_main_main(num4 + j, num5 + num6, i, t, num);
-				if (num6 != 0)
+				// dx is the x offset that puts (j, dx) on the ring |dy|+|dx| = i. The mirrored
+				// tile is skipped when dx is 0, so no tile is counted twice.
+				var dx = abs(j) - i;
+				left -= trainGetOff_main_main(y + j, x + dx, i, t, left);
+				if (dx != 0)
 				{
-					num -= trainGetOff_main_main(num4 + j, num5 - num6, i, t, num);
+					left -= trainGetOff_main_main(y + j, x - dx, i, t, left);
 				}
-				if (num == 0)
+				if (left == 0)
 				{
-					return p - num;
+					return p - left;
 				}
 			}
 		}
-		return p - num;
+		return p - left;
 	}
 
 	/// <summary>
@@ -630,41 +630,38 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int trainGetOff_main_main(int y, int x, int l, int pt, int pe)
 	{
-		int result;
 		var b = getMapTyp(y, x);
-		var result2 = 0;
-		var num = -1;
+		var level = 0;
+		var family = -1;
 		if (b >= 6 && b <= 12)
 		{
-			num = 0;
-			result2 = b - 6;
+			family = 0;
+			level = b - 6;
 		}
 		if (b >= 13 && b <= 19)
 		{
-			num = 1;
-			result2 = b - 13;
+			family = 1;
+			level = b - 13;
 		}
-		if (num == -1)
+		if (family == -1)
 		{
-			result = 0;
-			return result;
+			return 0;
 		}
-		var num2 = (100 - getMapPr2(y, x)) * pow_2(result2);
-		num2 = num2 * (16 - l) / 16;
-		if (num2 > pe)
+		var share = (100 - getMapPr2(y, x)) * pow_2(level);
+		share = share * (16 - l) / 16;
+		if (share > pe)
 		{
-			num2 = pe;
+			share = pe;
 		}
-		if (num == pt)
+		if (family == pt)
 		{
 			// The matching family accepts only 1/16 of the share.
-			num2 /= 16;
+			share /= 16;
 		}
 		// Stored as a per-level amount, so later capacity counts 2^level times less per unit
 		// added.
-		addMapPr2(y, x, num2 / pow_2(result2));
-		result = num2;
-		return result;
+		addMapPr2(y, x, share / pow_2(level));
+		return share;
 	}
 
 	/// <summary>
@@ -2970,16 +2967,16 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public void takeTrain(int n, int sms)
 	{
-		var num5 = 0;
+		var onBoard = 0;
 		var i = 0;
 		while (i < 16)
 		{
-			var num4 = TrainaPaO[n * 16 + i] + TrainaPaH[n * 16 + i];
-			if (num4 == 0)
+			var group = TrainaPaO[n * 16 + i] + TrainaPaH[n * 16 + i];
+			if (group == 0)
 			{
 				break;
 			}
-			num5 += num4;
+			onBoard += group;
 			i++;
 		}
 		if (i == 16)
@@ -2987,55 +2984,55 @@ internal partial class MainCanvas : Canvas
 			return;
 		}
 		i += n * 16;
-		var num = searchStopStation(n);
-		var num6 = StationY[num];
-		var num7 = StationX[num];
-		TrainaSS[i] = (sbyte)num;
-		var num2 = 0;
-		var num3 = 0;
+		var st = searchStopStation(n);
+		var y = StationY[st];
+		var x = StationX[st];
+		TrainaSS[i] = (sbyte)st;
+		var fromO = 0;
+		var fromH = 0;
 		for (var j = 1; j < 16; j++)
 		{
-			int num11;
-			for (num11 = -j; num11 <= j; num11++)
+			int dy;
+			for (dy = -j; dy <= j; dy++)
 			{
-				var num12 = abs(num11) - j;
-				var num13 = takeTrain_main(num6 + num11, num7 + num12, j, sms, 0);
-				num3 += num13;
-				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				var dx = abs(dy) - j;
+				var got = takeTrain_main(y + dy, x + dx, j, sms, 0);
+				fromH += got;
+				if (onBoard + (fromO + fromH + got >> 4) >= 250)
 				{
 					break;
 				}
-				num13 = takeTrain_main(num6 + num11, num7 + num12, j, sms, 1);
-				num2 += num13;
-				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				got = takeTrain_main(y + dy, x + dx, j, sms, 1);
+				fromO += got;
+				if (onBoard + (fromO + fromH + got >> 4) >= 250)
 				{
 					break;
 				}
-				if (num12 == 0)
+				if (dx == 0)
 				{
 					continue;
 				}
-				num13 = takeTrain_main(num6 + num11, num7 - num12, j, sms, 0);
-				num3 += num13;
-				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				got = takeTrain_main(y + dy, x - dx, j, sms, 0);
+				fromH += got;
+				if (onBoard + (fromO + fromH + got >> 4) >= 250)
 				{
 					break;
 				}
-				num13 = takeTrain_main(num6 + num11, num7 - num12, j, sms, 1);
-				num2 += num13;
-				if (num5 + (num2 + num3 + num13 >> 4) >= 250)
+				got = takeTrain_main(y + dy, x - dx, j, sms, 1);
+				fromO += got;
+				if (onBoard + (fromO + fromH + got >> 4) >= 250)
 				{
 					break;
 				}
 			}
 			// The ring was left at the limit: no further ring boards.
-			if (num11 <= j)
+			if (dy <= j)
 			{
 				break;
 			}
 		}
-		TrainaPaH[i] = (short)(num3 >> 4);
-		TrainaPaO[i] = (short)(num2 >> 4);
+		TrainaPaH[i] = (short)(fromH >> 4);
+		TrainaPaO[i] = (short)(fromO >> 4);
 	}
 
 	public void writeDOS(DataOutputStream dos, long[] dt)
