@@ -1519,73 +1519,73 @@ internal partial class MainCanvas : Canvas
 			{
 				continue;
 			}
-			var num2 = 0;
-			var num3 = 256;
-			var num4 = 0;
-			var num5 = StationPDH[i];
+			var family = 0;
+			var range = 256;
+			var bonus = 0;
+			var demand = StationPDH[i];
 			if (StationPDH[i] < StationPDO[i])
 			{
-				num2 = 1;
-				num5 = StationPDO[i] / 2;
-				num4 = -1;
-				num3 = 160;
+				family = 1;
+				demand = StationPDO[i] / 2;
+				bonus = -1;
+				range = 160;
 			}
-			if (num5 < 5)
+			if (demand < 5)
 			{
 				continue;
 			}
-			var value = RND_get(num3) * RND_get(num3) / 4096 * (RND_get(2) * 2 - 1);
-			var value2 = RND_get(num3) * RND_get(num3) / 4096 * (RND_get(2) * 2 - 1);
-			var num = value + StationY[i];
-			var num6 = value2 + StationX[i];
-			var num7 = eviction(num, num6);
-			if (num2 == 1)
+			var dy = RND_get(range) * RND_get(range) / 4096 * (RND_get(2) * 2 - 1);
+			var dx = RND_get(range) * RND_get(range) / 4096 * (RND_get(2) * 2 - 1);
+			var y = dy + StationY[i];
+			var x = dx + StationX[i];
+			var cost = eviction(y, x);
+			if (family == 1)
 			{
-				if (getMapTyp(num - 1, num6) >= 13)
+				if (getMapTyp(y - 1, x) >= 13)
 				{
-					num4 = 0;
+					bonus = 0;
 				}
-				if (getMapTyp(num + 1, num6) >= 13)
+				if (getMapTyp(y + 1, x) >= 13)
 				{
-					num4 = 0;
+					bonus = 0;
 				}
-				if (getMapTyp(num, num6 - 1) >= 13)
+				if (getMapTyp(y, x - 1) >= 13)
 				{
-					num4 = 0;
+					bonus = 0;
 				}
-				if (getMapTyp(num, num6 + 1) >= 13)
+				if (getMapTyp(y, x + 1) >= 13)
 				{
-					num4 = 0;
+					bonus = 0;
 				}
-				if (getMapTyp(num - 1, num6) >= 14)
+				if (getMapTyp(y - 1, x) >= 14)
 				{
-					num5 *= 2;
+					demand *= 2;
 				}
-				if (getMapTyp(num + 1, num6) >= 14)
+				if (getMapTyp(y + 1, x) >= 14)
 				{
-					num5 *= 2;
+					demand *= 2;
 				}
-				if (getMapTyp(num, num6 - 1) >= 14)
+				if (getMapTyp(y, x - 1) >= 14)
 				{
-					num5 *= 2;
+					demand *= 2;
 				}
-				if (getMapTyp(num, num6 + 1) >= 14)
+				if (getMapTyp(y, x + 1) >= 14)
 				{
-					num5 *= 2;
+					demand *= 2;
 				}
 			}
 			// Higher demand raises the level, and distance and the cost of clearing the tile
 			// (eviction) lower it. The level is capped at 6.
-			var num8 = Math.sqrt(RND_get(num5)) / (abs(value) * 50 + 10 + abs(value2) * 50) - num7 + num4;
-			if (num8 < 0 || (num8 < num7 && getMapTyp(num, num6) != 3))
+			var level = Math.sqrt(RND_get(demand)) / (abs(dy) * 50 + 10 + abs(dx) * 50) - cost + bonus;
+			if (level < 0 || (level < cost && getMapTyp(y, x) != 3))
 			{
 				continue;
 			}
-			if (num8 >= 6)
+			if (level >= 6)
 			{
-				num8 = 6;
+				level = 6;
 			}
-			if (num2 == 0)
+			if (family == 0)
 			{
 				StationPDH[i] = 0;
 			}
@@ -1593,32 +1593,32 @@ internal partial class MainCanvas : Canvas
 			{
 				StationPDO[i] = 0;
 			}
-			setMapTyp(num, num6, num8 + num2 * 7 + 6);
-			setMapPrm(num, num6, 0);
+			setMapTyp(y, x, level + family * 7 + 6);
+			setMapPrm(y, x, 0);
 		}
 		for (var k = 0; k < 16; k++)
 		{
-			var num9 = RndMap[m_swa[0]];
-			if (m_sbaMapTyp[num9] == 5)
+			var yx = RndMap[m_swa[0]];
+			if (m_sbaMapTyp[yx] == 5)
 			{
-				var num10 = m_sbaMapPrm[num9];
+				var st = m_sbaMapPrm[yx];
 				// Station land rises toward sqrt(passengers)/4, staying below the sbyte limit of
 				// 127. Other cells never fall more than 1 below their best neighbour.
-				if (m_sbaMapVal[num9] < Math.sqrt(StationPLM[num10]) / 4 && m_sbaMapVal[num9] < 127)
+				if (m_sbaMapVal[yx] < Math.sqrt(StationPLM[st]) / 4 && m_sbaMapVal[yx] < 127)
 				{
-					addMapVal(num9, 1);
+					addMapVal(yx, 1);
 				}
 				else
 				{
-					addMapVal(num9, -1);
+					addMapVal(yx, -1);
 				}
 			}
 			else
 			{
-				var num11 = searchNeiLandVal(num9);
-				if (m_sbaMapVal[num9] < num11 - 1)
+				var best = searchNeiLandVal(yx);
+				if (m_sbaMapVal[yx] < best - 1)
 				{
-					setMapVal(num9, num11 - 1);
+					setMapVal(yx, best - 1);
 				}
 			}
 			m_swa[0] = (short)(m_swa[0] + 1);
@@ -1713,15 +1713,15 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int eviction(int y, int x)
 	{
-		var num = getMapTyp(y, x);
+		var typ = getMapTyp(y, x);
 		int result;
-		if (num == -1)
+		if (typ == -1)
 		{
 			result = int.MaxValue;
 		}
 		else
 		{
-			switch (num)
+			switch (typ)
 			{
 				case 4:
 				case 5:
@@ -1729,21 +1729,21 @@ internal partial class MainCanvas : Canvas
 					result = int.MaxValue;
 					break;
 				default:
-					if (num == 2 || num == 1)
+					if (typ == 2 || typ == 1)
 					{
 						result = 0;
 					}
-					else if (num == 3)
+					else if (typ == 3)
 					{
 						result = 2;
 					}
-					else if (num < 13)
+					else if (typ < 13)
 					{
-						result = pow_2(num - 6) * 2;
+						result = pow_2(typ - 6) * 2;
 					}
 					else
 					{
-						result = pow_2(num - 13) * 2;
+						result = pow_2(typ - 13) * 2;
 					}
 					break;
 			}
@@ -2917,16 +2917,16 @@ internal partial class MainCanvas : Canvas
 			for (var j = 0; j < 64; j++)
 			{
 				var mapTyp = getMapTyp(i, j);
-				var num2 = -1;
+				var level = -1;
 				if (mapTyp >= 6 && mapTyp <= 12)
 				{
-					num2 = mapTyp - 6;
+					level = mapTyp - 6;
 				}
 				if (mapTyp >= 13 && mapTyp <= 19)
 				{
-					num2 = mapTyp - 13;
+					level = mapTyp - 13;
 				}
-				if (num2 == -1)
+				if (level == -1)
 				{
 					continue;
 				}
@@ -2952,7 +2952,7 @@ internal partial class MainCanvas : Canvas
 				{
 					setMapTyp(i, j, 2);
 				}
-				if (getMapPrm(i, j) > -(mapTyp - num2))
+				if (getMapPrm(i, j) > -(mapTyp - level))
 				{
 					addMapPrm(i, j, -1);
 				}
