@@ -39,10 +39,10 @@ internal partial class MainCanvas : Canvas
 
 	public void initFont()
 	{
-		var num = (getHeight() < getWidth()) ? getHeight() : getWidth();
-		if (DJFont.m_iScr != num)
+		var side = (getHeight() < getWidth()) ? getHeight() : getWidth();
+		if (DJFont.m_iScr != side)
 		{
-			DJFont.m_iScr = num;
+			DJFont.m_iScr = side;
 			m_fontM = DJFont.getFont(3);
 			m_fontS = DJFont.getFont(2);
 			m_fontT = DJFont.getFont(1);
@@ -670,7 +670,7 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int advanceTrain_nextCount()
 	{
-		var num = int.MaxValue;
+		var min = int.MaxValue;
 		for (var i = 0; i < 40; i++)
 		{
 			if (TrainY[i] < 0)
@@ -679,19 +679,19 @@ internal partial class MainCanvas : Canvas
 			}
 			if (TrainSP[i] < 0)
 			{
-				if (num > -TrainSP[i])
+				if (min > -TrainSP[i])
 				{
-					num = -TrainSP[i];
+					min = -TrainSP[i];
 				}
 				continue;
 			}
-			var num2 = advanceTrain_timeRequired(TrainV[i], TrainTyp[i] + 3) - TrainC[i];
-			if (num > num2)
+			var t = advanceTrain_timeRequired(TrainV[i], TrainTyp[i] + 3) - TrainC[i];
+			if (min > t)
 			{
-				num = num2;
+				min = t;
 			}
 		}
-		return num;
+		return min;
 	}
 
 	/// <summary>
@@ -738,17 +738,17 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public byte buyTrain()
 	{
-		var num = (m_iBuyTrain + 2) * 10000;
-		if (m_la[1] + m_la[3] < num)
+		var price = (m_iBuyTrain + 2) * 10000;
+		if (m_la[1] + m_la[3] < price)
 		{
 			return 0;
 		}
-		m_la[3] += num * 8 / 10;
-		addFund(-num);
-		var num2 = m_iTrainC + m_iTrainS;
-		TrainY[num2] = -1;
-		TrainTyp[num2] = (sbyte)m_iBuyTrain;
-		TrainClr[num2] = BuyTrainClr[m_iBuyTrain];
+		m_la[3] += price * 8 / 10;
+		addFund(-price);
+		var slot = m_iTrainC + m_iTrainS;
+		TrainY[slot] = -1;
+		TrainTyp[slot] = (sbyte)m_iBuyTrain;
+		TrainClr[slot] = BuyTrainClr[m_iBuyTrain];
 		return 1;
 	}
 
@@ -757,9 +757,9 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public void sellTrain(int n)
 	{
-		var num = (TrainTyp[n] + 2) * 10000;
-		m_la[3] -= num * 8 / 10;
-		addFund(num * 7 / 10);
+		var price = (TrainTyp[n] + 2) * 10000;
+		m_la[3] -= price * 8 / 10;
+		addFund(price * 7 / 10);
 		TrainY[n] = -2;
 	}
 
@@ -770,49 +770,49 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int checkAddPoint(int a, int b)
 	{
-		var num = a | b;
+		var mask = a | b;
 		int result;
-		if (num != a + b)
+		if (mask != a + b)
 		{
 			result = -1;
 		}
 		else
 		{
-			var num2 = 0;
-			if ((num & 17) == 17)
+			var straight = 0;
+			if ((mask & 17) == 17)
 			{
-				num2 = 17;
+				straight = 17;
 			}
-			if ((num & 34) == 34)
+			if ((mask & 34) == 34)
 			{
-				num2 = 34;
+				straight = 34;
 			}
-			if ((num & 68) == 68)
+			if ((mask & 68) == 68)
 			{
-				num2 = 68;
+				straight = 68;
 			}
-			if ((num & 136) == 136)
+			if ((mask & 136) == 136)
 			{
-				num2 = 136;
+				straight = 136;
 			}
-			if (num2 == 0)
+			if (straight == 0)
 			{
 				result = -1;
 			}
 			else
 			{
-				var num3 = num - num2;
-				if (countBitByte(num3) != 1)
+				var branch = mask - straight;
+				if (countBitByte(branch) != 1)
 				{
 					result = -1;
 				}
-				else if (getAngle(num2, num3) > 1)
+				else if (getAngle(straight, branch) > 1)
 				{
 					result = -1;
 				}
 				else
 				{
-					result = num;
+					result = mask;
 				}
 			}
 		}
@@ -1058,9 +1058,7 @@ internal partial class MainCanvas : Canvas
 		if (m_sbaKey[0] == 1 || (m_sbaKey[0] > 10 && (m_sbaKey[0] & 1) == 1))
 		{
 			m_tuw.m_t.swapColor(m_tuw.getText(m_iWndTrainList, m_iTrainC));
-			var num2 = m_iTrainC;
-			m_iTrainC--;
-			if (num2 == 0)
+			if (m_iTrainC-- == 0)
 			{
 				m_iTrainC = 0;
 				if (m_iTrainS > 0)
@@ -1373,23 +1371,23 @@ internal partial class MainCanvas : Canvas
 		}
 		else
 		{
-			var num = m_swa[6];
-			var num2 = m_swa[7];
-			StationY[i] = (sbyte)num;
-			StationX[i] = (sbyte)num2;
+			var y = m_swa[6];
+			var x = m_swa[7];
+			StationY[i] = (sbyte)y;
+			StationX[i] = (sbyte)x;
 			for (int j = 0; j < 48; j++)
 			{
 				StationDD[i * 48 + j] = 2;
 			}
 			StationPLM[i] = 0;
 			StationPTM[i] = 0;
-			if (getMapTyp(num, num2) != 0)
+			if (getMapTyp(y, x) != 0)
 			{
-				var landValue = getLandValue(num, num2);
+				var landValue = getLandValue(y, x);
 				m_la[3] += landValue;
 				addFund(-landValue);
 			}
-			setMapTyp(num, num2, 5, i);
+			setMapTyp(y, x, 5, i);
 			m_la[3] += 16000L;
 			addFund(-20000L);
 			result = i;
@@ -1677,9 +1675,9 @@ internal partial class MainCanvas : Canvas
 
 	public int distance(int a, int b)
 	{
-		var num = StationY[a] - StationY[b];
-		var num2 = StationX[a] - StationX[b];
-		return Math.sqrt(num * num + num2 * num2);
+		var dy = StationY[a] - StationY[b];
+		var dx = StationX[a] - StationX[b];
+		return Math.sqrt(dy * dy + dx * dx);
 	}
 
 	public void drawArrow()
@@ -2190,7 +2188,7 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public void nextFrame(int ms)
 	{
-		var num = Module1.timeGetTime();
+		var t = Module1.timeGetTime();
 		if (m_iMsgWait > 0)
 		{
 			m_iMsgWait--;
@@ -2205,22 +2203,22 @@ internal partial class MainCanvas : Canvas
 		}
 		do
 		{
-			var num2 = (ms < 3600000) ? ms : 3600000;
-			var num3 = getHour(num2);
-			if (getHour() != num3)
+			var step = (ms < 3600000) ? ms : 3600000;
+			var hour = getHour(step);
+			if (getHour() != hour)
 			{
-				num2 = (int)(num3 * 1000L * 60L * 60L - m_la[0]);
-				renewPassenger((int)(num3 % 24L));
+				step = (int)(hour * 1000L * 60L * 60L - m_la[0]);
+				renewPassenger((int)(hour % 24L));
 				develop();
 			}
-			var num4 = advanceTrain(num2, num);
-			m_la[0] += num4;
-			ms -= num4;
+			var done = advanceTrain(step, t);
+			m_la[0] += done;
+			ms -= done;
 			if (m_la[0] == 323395200000L)
 			{
 				break;
 			}
-			if (num4 != num2)
+			if (done != step)
 			{
 				break;
 			}
@@ -2890,12 +2888,12 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public void removeRail_main(int p, int w, int v)
 	{
-		var num = m_swa[6] + w;
-		var num2 = m_swa[7] + v;
-		setMapPrm(num, num2, getMapPrm(num, num2) ^ p);
-		if (getMapPrm(num, num2) == 0)
+		var y = m_swa[6] + w;
+		var x = m_swa[7] + v;
+		setMapPrm(y, x, getMapPrm(y, x) ^ p);
+		if (getMapPrm(y, x) == 0)
 		{
-			setMapTyp(num, num2, 0);
+			setMapTyp(y, x, 0);
 		}
 	}
 
@@ -3108,24 +3106,24 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public int searchStopStation(int n)
 	{
-		var num = TrainV[n] + 2 & 7;
-		var y = TrainY[n] + getVY(num);
-		var x = TrainX[n] + getVX(num);
-		var num2 = searchStationIndex(y, x);
+		var d = TrainV[n] + 2 & 7;
+		var y = TrainY[n] + getVY(d);
+		var x = TrainX[n] + getVX(d);
+		var st = searchStationIndex(y, x);
 		int result;
-		if (num2 != -1)
+		if (st != -1)
 		{
-			result = num2;
+			result = st;
 		}
 		else
 		{
-			num = TrainV[n] + 6 & 7;
-			y = TrainY[n] + getVY(num);
-			x = TrainX[n] + getVX(num);
-			num2 = searchStationIndex(y, x);
-			if (num2 != -1)
+			d = TrainV[n] + 6 & 7;
+			y = TrainY[n] + getVY(d);
+			x = TrainX[n] + getVX(d);
+			st = searchStationIndex(y, x);
+			if (st != -1)
 			{
-				result = num2;
+				result = st;
 			}
 			else
 			{
@@ -3209,15 +3207,15 @@ internal partial class MainCanvas : Canvas
 	/// </summary>
 	public void setMapVal(int yx, int p)
 	{
-		var num = yx / 64;
-		var num2 = yx % 64;
-		var mapTyp = getMapTyp(num, num2);
+		var y = yx / 64;
+		var x = yx % 64;
+		var mapTyp = getMapTyp(y, x);
 		switch (mapTyp)
 		{
 			case 4:
 			case 5:
 			case 0:
-				m_la[3] -= getLandValue(num, num2);
+				m_la[3] -= getLandValue(y, x);
 				m_la[3] += getLandValue(p);
 				break;
 		}
