@@ -19,12 +19,12 @@ internal partial class MainCanvas
 		J_String a = null;
 		getTimeString(ref a, m_la[0]);
 		m_tuw.setString(m_iWndDate, 0, a);
-		var num = (int)(m_la[0] % 86400000L / 60000L);
-		m_tuw.setString(m_iWndTime, 0, new J_String((num / 60).ToString("00") + ":" + (num % 60).ToString("00")));
+		var min = (int)(m_la[0] % 86400000L / 60000L);
+		m_tuw.setString(m_iWndTime, 0, new J_String((min / 60).ToString("00") + ":" + (min % 60).ToString("00")));
 		var c = Calendar.getInstance();
 		c.setTimeInMillis(m_la[0]);
-		var num2 = c.get(1) * 12 + c.get(2);
-		if (m_iBeforeMonth != 0 && m_iBeforeMonth != num2)
+		var month = c.get(1) * 12 + c.get(2);
+		if (m_iBeforeMonth != 0 && m_iBeforeMonth != month)
 		{
 			for (var i = 0; i < 80; i++)
 			{
@@ -32,7 +32,7 @@ internal partial class MainCanvas
 				StationPTM[i] = 0;
 			}
 		}
-		m_iBeforeMonth = num2;
+		m_iBeforeMonth = month;
 	}
 
 	/// <summary>
@@ -69,18 +69,18 @@ internal partial class MainCanvas
 			{
 				var y = r + m_swa[8];
 				var x = c + m_swa[9];
-				var num = getMapTyp(y, x);
-				var num2 = getHeight() - (r + 1) * bs;
-				m_tug.setColor(m_iaMapClr[num + 1]);
-				g.fillRect(c * bs, num2, bs, bs);
-				if (num == 4)
+				var typ = getMapTyp(y, x);
+				var sy = getHeight() - (r + 1) * bs;
+				m_tug.setColor(m_iaMapClr[typ + 1]);
+				g.fillRect(c * bs, sy, bs, bs);
+				if (typ == 4)
 				{
 					putRail(r, c, getMapPrm(y, x), 16777215);
 				}
-				if (num == 5)
+				if (typ == 5)
 				{
 					m_tug.setColor(6710886);
-					g.fillRect(c * bs + 1, num2 + bs / 3, bs - 2, bs / 3);
+					g.fillRect(c * bs + 1, sy + bs / 3, bs - 2, bs / 3);
 				}
 			}
 		}
@@ -181,15 +181,15 @@ internal partial class MainCanvas
 	/// </summary>
 	public void putDiaData(sbyte[] d, int o)
 	{
-		var num = m_tuw.m_iaY[m_iWndDia] + m_iDiaSize * 7;
-		var num2 = m_tuw.m_iaX[m_iWndDia] + m_iDiaSize * 4;
+		var top = m_tuw.m_iaY[m_iWndDia] + m_iDiaSize * 7;
+		var left = m_tuw.m_iaX[m_iWndDia] + m_iDiaSize * 4;
 		m_tug.setColor(16776960);
 		for (var j = 0; j < 48; j++)
 		{
-			m_tug.m_g.fillRect(num2 + j * m_iDiaSize, num + (5 - d[o + j]) * m_iDiaSize, m_iDiaSize - 1, d[o + j] * m_iDiaSize);
+			m_tug.m_g.fillRect(left + j * m_iDiaSize, top + (5 - d[o + j]) * m_iDiaSize, m_iDiaSize - 1, d[o + j] * m_iDiaSize);
 		}
 		m_tug.setColor(16711680);
-		m_tug.m_g.drawRect(num2 + m_iDiaPos * m_iDiaSize, num, m_iDiaSize, m_iDiaSize * 5);
+		m_tug.m_g.drawRect(left + m_iDiaPos * m_iDiaSize, top, m_iDiaSize, m_iDiaSize * 5);
 		m_tuw.setString(m_iWndDiaTime, 0, new J_String((m_iDiaPos / 2).ToString("00") + ":" + (m_iDiaPos % 2 * 30).ToString("00")));
 		m_tuw.put(m_iWndDiaTime);
 	}
@@ -203,12 +203,12 @@ internal partial class MainCanvas
 		var names = new J_String[10];
 		var totals = new long[10];
 		m_la[4] = (GameServer.getRanking(names, totals) < 10) ? 0L : totals[9];
-		var num = m_la[1] + m_la[3];
+		var total = m_la[1] + m_la[3];
 		m_tuw.setString(m_iWndRank, 1, new J_String("Funds " + m_la[1]));
 		m_tuw.setString(m_iWndRank, 2, new J_String("Assets " + m_la[3]));
-		m_tuw.setString(m_iWndRank, 3, new J_String("Total " + num));
+		m_tuw.setString(m_iWndRank, 3, new J_String("Total " + total));
 		m_tuw.setString(m_iWndRank, 4, new J_String("10th place " + m_la[4]));
-		if (m_la[4] < num)
+		if (m_la[4] < total)
 		{
 			readyYesNo();
 		}

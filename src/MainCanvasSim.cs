@@ -10,15 +10,15 @@ internal partial class MainCanvas
 	/// </summary>
 	public int advanceTrain(int ms, uint t)
 	{
-		var num = 0;
-		while (num < ms)
+		var done = 0;
+		while (done < ms)
 		{
-			var num2 = advanceTrain_nextCount();
-			if (num2 > ms - num)
+			var step = advanceTrain_nextCount();
+			if (step > ms - done)
 			{
-				num2 = ms - num;
+				step = ms - done;
 			}
-			num += num2;
+			done += step;
 			for (var i = 0; i < 40; i++)
 			{
 				if (TrainY[i] < 0)
@@ -28,14 +28,14 @@ internal partial class MainCanvas
 				// A negative TrainSP is a stop counting down; the train departs at 0.
 				if (TrainSP[i] < 0)
 				{
-					TrainSP[i] += num2;
+					TrainSP[i] += step;
 					continue;
 				}
-				TrainC[i] += num2;
+				TrainC[i] += step;
 				if (TrainC[i] >= advanceTrain_timeRequired(TrainV[i], TrainTyp[i] + 3))
 				{
 					TrainC[i] = 0;
-					advanceTrain_move(i, num);
+					advanceTrain_move(i, done);
 				}
 			}
 			if (Module1.timeGetTime() - t > 50)
@@ -43,7 +43,7 @@ internal partial class MainCanvas
 				break;
 			}
 		}
-		return num;
+		return done;
 	}
 
 	/// <summary>
@@ -53,55 +53,55 @@ internal partial class MainCanvas
 	/// </summary>
 	public void advanceTrain_move(int n, int ms)
 	{
-		var v = (int)TrainV[n];
-		var num = v + 4 & 7;
+		int v = TrainV[n];
+		var back = v + 4 & 7;
 		var y = TrainY[n] + getVY(v);
 		var x = TrainX[n] + getVX(v);
 		var mapPrm = getMapPrm(y, x);
-		if (getMapTyp(y, x) != 4 || (mapPrm & 1 << num) == 0)
+		if (getMapTyp(y, x) != 4 || (mapPrm & 1 << back) == 0)
 		{
-			TrainV[n] = (sbyte)num;
+			TrainV[n] = (sbyte)back;
 			return;
 		}
 		TrainY[n] = (sbyte)y;
 		TrainX[n] = (sbyte)x;
-		var num2 = -1;
-		var num3 = -1;
+		var exit1 = -1;
+		var exit2 = -1;
 		for (var i = 0; i < 8; i++)
 		{
-			if (i == num || (mapPrm & 1 << i) == 0 || diffVector(i, v) > 1)
+			if (i == back || (mapPrm & 1 << i) == 0 || diffVector(i, v) > 1)
 			{
 				continue;
 			}
-			if (num2 == -1)
+			if (exit1 == -1)
 			{
-				num2 = i;
+				exit1 = i;
 			}
 			else
 			{
-				num3 = i;
+				exit2 = i;
 			}
 		}
-		if (num2 == -1)
+		if (exit1 == -1)
 		{
-			v = num;
+			v = back;
 		}
-		else if (num3 == -1)
+		else if (exit2 == -1)
 		{
-			v = num2;
+			v = exit1;
 		}
 		else if (toBitFromASB(PointDD, searchPointIndex(y, x) * 48 + getDiaTime(ms)) == 1)
 		{
-			v = (num2 == v) ? num3 : num2;
+			v = (exit1 == v) ? exit2 : exit1;
 		}
 		TrainV[n] = (sbyte)v;
-		var num4 = searchStopStation(n);
-		if (num4 != -1 && StationDD[num4 * 48 + getDiaTime(ms)] > 0)
+		var st = searchStopStation(n);
+		if (st != -1 && StationDD[st * 48 + getDiaTime(ms)] > 0)
 		{
-			var num5 = StationDD[num4 * 48 + getDiaTime(ms)] * 60000;
-			trainGetOff(n, num4);
-			takeTrain(n, num5);
-			TrainSP[n] = -num5;
+			var stop = StationDD[st * 48 + getDiaTime(ms)] * 60000;
+			trainGetOff(n, st);
+			takeTrain(n, stop);
+			TrainSP[n] = -stop;
 		}
 	}
 
@@ -113,32 +113,32 @@ internal partial class MainCanvas
 	public int takeTrain_main(int y, int x, int l, int sms, int pt)
 	{
 		var b = getMapTyp(y, x);
-		var num = -1;
-		var num2 = 0;
+		var family = -1;
+		var level = 0;
 		if (b >= 6 && b <= 12)
 		{
-			num = 0;
-			num2 = b - 6;
+			family = 0;
+			level = b - 6;
 		}
 		if (b >= 13 && b <= 19)
 		{
-			num = 1;
-			num2 = b - 13;
+			family = 1;
+			level = b - 13;
 		}
 		var mapPrm = getMapPrm(y, x);
-		if (num == -1 || mapPrm >= 100)
+		if (family == -1 || mapPrm >= 100)
 		{
 			return 0;
 		}
-		var num3 = (100 - mapPrm) * pow_2(num2);
-		num3 = num3 * (16 - l) / 16;
-		num3 = num3 * sms / 60000;
-		if (num != pt)
+		var share = (100 - mapPrm) * pow_2(level);
+		share = share * (16 - l) / 16;
+		share = share * sms / 60000;
+		if (family != pt)
 		{
-			num3 /= 16;
+			share /= 16;
 		}
-		addMapPrm(y, x, num3 / pow_2(num2) / 16);
-		return num3;
+		addMapPrm(y, x, share / pow_2(level) / 16);
+		return share;
 	}
 
 	/// <summary>
@@ -148,27 +148,27 @@ internal partial class MainCanvas
 	/// </summary>
 	public void extendRail(int d, int bBuild)
 	{
-		var num = abs(m_swa[4] + m_swa[8] - m_iFY);
-		var num2 = abs(m_swa[5] + m_swa[9] - m_iFX);
-		if (num < num2)
+		var steps = abs(m_swa[4] + m_swa[8] - m_iFY);
+		var dx = abs(m_swa[5] + m_swa[9] - m_iFX);
+		if (steps < dx)
 		{
-			num = num2;
+			steps = dx;
 		}
 		var y = m_iFY;
 		var x = m_iFX;
 		var b = 0;
 		m_sqwCost = 0L;
-		for (var i = 0; i < num; i++)
+		for (var i = 0; i < steps; i++)
 		{
-			var num3 = y + getVY(d);
-			var num4 = x + getVX(d);
-			if (extendRail_check(y, x, b | 1 << d) == 0 || extendRail_check(num3, num4, 1 << (d + 4 & 7)) == 0)
+			var ny = y + getVY(d);
+			var nx = x + getVX(d);
+			if (extendRail_check(y, x, b | 1 << d) == 0 || extendRail_check(ny, nx, 1 << (d + 4 & 7)) == 0)
 			{
 				break;
 			}
 			extendRail_main(y, x, b | 1 << d, bBuild);
-			y = num3;
-			x = num4;
+			y = ny;
+			x = nx;
 			b = 1 << (d + 4 & 7);
 		}
 		if (b != 0)
@@ -189,18 +189,18 @@ internal partial class MainCanvas
 	public int extendRail_check(int y, int x, int b)
 	{
 		var mapTyp = getMapTyp(y, x);
-		var num = (mapTyp == 4) ? (getMapPrm(y, x) & 255) : 0;
-		var num2 = num | b;
-		var num3 = countBitByte(num2);
-		if (mapTyp == -1 || mapTyp >= 5 || num3 >= 4)
+		var bits = (mapTyp == 4) ? (getMapPrm(y, x) & 255) : 0;
+		var mask = bits | b;
+		var count = countBitByte(mask);
+		if (mapTyp == -1 || mapTyp >= 5 || count >= 4)
 		{
 			return 0;
 		}
-		if (num3 == 2 && getVectorDiffFromD(num2 & -num2, num2 - (num2 & -num2)) < 3)
+		if (count == 2 && getVectorDiffFromD(mask & -mask, mask - (mask & -mask)) < 3)
 		{
 			return 0;
 		}
-		if (num3 == 3 && (checkAddPoint(num, num2 - num) == -1 || addPoint(y, x, 0) == -1))
+		if (count == 3 && (checkAddPoint(bits, mask - bits) == -1 || addPoint(y, x, 0) == -1))
 		{
 			return 0;
 		}
@@ -215,14 +215,14 @@ internal partial class MainCanvas
 	public void extendRail_main(int y, int x, int b, int bBuild)
 	{
 		var mapTyp = getMapTyp(y, x);
-		var num = (mapTyp == 4) ? (getMapPrm(y, x) & 255) : 0;
+		var bits = (mapTyp == 4) ? (getMapPrm(y, x) & 255) : 0;
 		if (mapTyp != 4)
 		{
-			var num2 = (mapTyp != 0) ? getLandValue(y, x) : 0;
-			m_sqwCost += 1000 + num2;
+			var value = (mapTyp != 0) ? getLandValue(y, x) : 0;
+			m_sqwCost += 1000 + value;
 			if (bBuild != 0)
 			{
-				m_la[3] += num2;
+				m_la[3] += value;
 			}
 		}
 		if (bBuild == 0)
@@ -230,8 +230,8 @@ internal partial class MainCanvas
 			putRail(y - m_swa[8], x - m_swa[9], b, 8421504);
 			return;
 		}
-		setMapTyp(y, x, 4, num | b);
-		if (countBitByte(num) < 3 && countBitByte(num | b) == 3)
+		setMapTyp(y, x, 4, bits | b);
+		if (countBitByte(bits) < 3 && countBitByte(bits | b) == 3)
 		{
 			addPoint(y, x, 1);
 		}
